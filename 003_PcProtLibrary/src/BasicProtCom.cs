@@ -57,6 +57,26 @@ namespace PcProtLibrary
 		protected const byte CMD_EXT_EXE = 1;
 		protected const byte CMD_EXT_ANSW = 2;
 
+		// AppProtCom's names for the same family: the application commands start at
+		// CMD_FILE_MANAGE, and the sub-codes and the result byte are the constants above and
+		// GesCom.ESITO_OK/ESITO_ERR.
+		protected const byte CGES_APP = CMD_FILE_MANAGE;
+		protected enum GS_APP { GES_FILE = CMD_FILE_MANAGE - CGES_APP, GES_TRACE = CMD_TRACE - CGES_APP, GES_CFG_IO = CMD_CONF_IO - CGES_APP, GES_CMD = CMD_EXT - CGES_APP }
+		protected enum GS_APP_FILE { GES_FILE = GS_APP.GES_FILE }
+		protected enum GS_APP_FOPEN { GES_FILE_OPEN_OPEN = CMD_FILE_OPEN }
+		protected enum GS_APP_FREAD { GES_FILE_READ_WRITE = CMD_FILE_WRITE, GES_FILE_READ_READ = CMD_FILE_READ }
+		protected enum GS_APP_FCLOSE { GES_FILE_CLOSE_CLOSE = CMD_FILE_CLOSE }
+		protected enum GS_APP_TRACE { GES_TRACE_TYPE_R = CMD_TRACE_START_TYPE, GES_TRACE_TYPE_S = CMD_TRACE_READ, GES_TRACE_TYPE_U = CMD_TRACE_STOP }
+		protected enum GS_APP_CFG_IO
+		{
+			GES_CFG_IO_CFG_C_IN = CMD_CONF_ERASE_DI, GES_CFG_IO_CFG_S_IN = CMD_CONF_SET_DI, GES_CFG_IO_CFG_R_IN = CMD_CONF_GET_DI,
+			GES_CFG_IO_CFG_C_OUT = CMD_CONF_ERASE_DO, GES_CFG_IO_CFG_S_OUT = CMD_CONF_SET_DO, GES_CFG_IO_CFG_R_OUT = CMD_CONF_GET_DO
+		}
+		protected enum GS_APP_ESITO { ESITO_ERR = GesCom.ESITO_ERR, ESITO_OK = GesCom.ESITO_OK }
+		// GES_CMD_EXEC_BIT (send the command bits only, to poll the answer) has no constant of its
+		// own: 0, the sub-code left free below CMD_EXT_EXE, is picked from the pattern.
+		protected enum GS_CMD_APP { GES_CMD_EXEC_BIT = 0, GES_CMD_EXEC = CMD_EXT_EXE, GES_CMD_SEND2MASTER = CMD_EXT_ANSW }
+
 
 
 		//! primitive comunication

@@ -24,6 +24,11 @@ namespace PcProtLibrary
         public IList<GesIO> AIList;
         public IList<GesIO> AOList;
         public IList<GesFile> FileList;
+        /// <summary>
+        /// The IO of the dictionary's ioTable: the descriptions, and the IO itself for a board whose
+        /// info carries no IO counts (ModbusProtocol reads none).
+        /// </summary>
+        public IList<GesIO> IOList;
         private IProtocol _protocol;
 
         public event EventHandler BoardInitialized;
@@ -65,6 +70,7 @@ namespace PcProtLibrary
             AIList = new List<GesIO>();
             AOList = new List<GesIO>();
             FileList = new List<GesFile>();
+            IOList = new List<GesIO>();
             DeviceId = 1;
         }
 
@@ -155,12 +161,22 @@ namespace PcProtLibrary
             // them.
             if (Protocol != null)
                 Protocol.Read(DeviceId, out info);
-            // The IO lists are appended to, not cleared, so calling this again adds duplicate
-            // entries.
+            // The IO lists are rebuilt on every call (reconnect, Pause), not appended to. Without
+            // IO counts in info, the dictionary's IO is taken as it stands (its ids are then the
+            // Modbus addresses); otherwise the dictionary gives the descriptions.
+            DIList.Clear();
+            DOList.Clear();
+            AIList.Clear();
+            AOList.Clear();
             initDI(DIList);
             initDO(DOList);
             initAI(AIList);
             initAO(AOList);
+            if (DIList.Count + DOList.Count + AIList.Count + AOList.Count == 0)
+                foreach (var io in IOList)
+                    (io.isDigital ? (io.isOut ? DOList : DIList) : (io.isOut ? AOList : AIList)).Add(io);
+            else
+                updateIODescriptionFromDictionary(IOList);
             foreach (var var in varList)
                 var.Protocol = Protocol;
             foreach (var var in parList)
@@ -257,6 +273,11 @@ namespace PcProtLibrary
                         varXml.Add(gesvar);
                     }
                 }
+                // <ioItem Id="n"><out>..</out><digital>..</digital><descriptor>..</descriptor>:
+                // out defaults to false, digital to true, descriptor to GesIO's own.
+                foreach (XmlNode nn in doc.SelectNodes("/config/ioTable/ioItem"))
+                    IOList.Add(new GesIO(ToInt32(nn.Attributes["Id"].Value), nn["out"] != null && ToBoolean(nn["out"].InnerText),
+                        nn["digital"] == null || ToBoolean(nn["digital"].InnerText), nn["descriptor"]?.InnerText));
                 foreach (XmlNode nn in doc.SelectNodes("/config/fileTable/fileItem"))
                 {
                     var gesFile = LoadXmlDataFile(nn);

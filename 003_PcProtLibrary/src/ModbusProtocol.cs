@@ -237,11 +237,33 @@ namespace PcProtLibrary
         #region Read/Write
 
         /// <summary>
-        /// Выполнение команды
+        /// Command block in holding registers, as PcProtocol's default: command 30000, answer
+        /// 30001, parameters 30002..30006.
+        /// </summary>
+        private GesCommandInfo generalCommand = new GesCommandInfo(30000, 5);
+
+        /// <summary>
+        /// Выполнение команды: PcProtocol's handshake over holding registers, one 16-bit register
+        /// each. Parameters go to idPar, the command bits to idCmd, then idAnswer is polled every
+        /// 5 ms while it reads 1 (no timeout); 1 is returned when the polling ended on an answer,
+        /// -1 when a write or read failed.
         /// </summary>
         public int ExecuteCommand(int deviceId, GesCommand cmd)
         {
-            throw new NotImplementedException();
+            List<GesVar> vars = new List<GesVar>();
+            for (int j = 0; j < cmd.nPAr; j++)
+                vars.Add(new GesVar(generalCommand.idPar[j], cmd.parValue[j]) { IsParameter = true });
+            vars.Add(new GesVar(generalCommand.idCmd, cmd.bitCmd) { IsParameter = true });
+            bool flagOk = Write(deviceId, vars);
+            GesVar vAns = new GesVar(generalCommand.idAnswer, 1L) { IsParameter = true };
+            while (flagOk && vAns.value == 1)
+            {
+                System.Threading.Thread.Sleep(5);
+                flagOk = ReadParameters(deviceId, new[] { vAns });
+            }
+            cmd.answer = (int)vAns.value;
+            cmd.nParAnswer = 0;
+            return flagOk ? 1 : -1;
         }
 
         /// <summary>
@@ -277,9 +299,10 @@ namespace PcProtLibrary
                 do
                 {
                     int startReg = paramVars.Where(i => i.idVar >= iStart).Min(i => i.idVar);
-                    // Chooses the highest id within startReg+124. Ids missing inside a block are
-                    // still read, and their values are dropped.
-                    int endReg = paramVars.Where(i => i.idVar <= (startReg + 124)).Max(i => i.idVar);
+                    // Chooses the highest register within startReg+124, the second word of a
+                    // 32-bit variable included. Ids missing inside a block are still read, and
+                    // their values are dropped.
+                    int endReg = paramVars.Where(i => i.idVar + i.nModbusRegister - 1 <= (startReg + 124)).Max(i => i.idVar + i.nModbusRegister - 1);
                     #region Read
 
                     try
@@ -335,7 +358,7 @@ namespace PcProtLibrary
                     // loop ends after a single pass.
                     iStart = endReg + 1;
                 }
-                while (iStart < iMax);
+                while (iStart <= iMax);
             }
             return true;
         }
@@ -357,13 +380,9 @@ namespace PcProtLibrary
                 do
                 {
                     int startReg = inputVars.Where(i => i.idVar >= iStart).Min(i => i.idVar);
-                    int endReg = inputVars.Where(i => i.idVar <= (startReg + 124)).Max(i => i.idVar);
-                    GesVar maxVarInBlock = inputVars.Search(endReg);
-                    // When the highest variable in a block spans several registers, endReg is
-                    // moved back by that count minus one. Example: endReg 60 with nModbusRegister
-                    // 2 becomes 59.
-                    if (maxVarInBlock != null && maxVarInBlock.nModbusRegister > 1)
-                        endReg -= maxVarInBlock.nModbusRegister - 1;
+                    // The block ends at the last register of its highest variable. Example: id 60
+                    // with nModbusRegister 2 ends it at 61.
+                    int endReg = inputVars.Where(i => i.idVar + i.nModbusRegister - 1 <= (startReg + 124)).Max(i => i.idVar + i.nModbusRegister - 1);
                     #region Read
 
                     try
@@ -417,7 +436,7 @@ namespace PcProtLibrary
                     #endregion Read
                     iStart = endReg + 1;
                 }
-                while (iStart < iMax);
+                while (iStart <= iMax);
             }
 
             return true;
@@ -470,10 +489,9 @@ namespace PcProtLibrary
                     if ((lMaster == null) || (lMaster.Transport == null))
                         return false;
                     bool[] data = lMaster.ReadCoils((byte)deviceId, (ushort)iMin, (ushort)(iMax - iMin + 1));
-                    // Values are taken by list position, not by id offset, so they line up only
-                    // when the ids are contiguous.
+                    // Each value is taken at its id's offset from iMin.
                     for (int i = 0; i < outputs.Count; i++)
-                        outputs[i].value = Convert.ToInt32(data[i]);
+                        outputs[i].value = Convert.ToInt32(data[outputs[i].id - iMin]);
                     Statistics.ReadSuccess++;
                 }
                 catch (SlaveException)
@@ -533,7 +551,7 @@ namespace PcProtLibrary
                     // Range from the lowest to the highest id, gaps included, in a single request.
                     bool[] data = lMaster.ReadInputs((byte)deviceId, (ushort)iMin, (ushort)(iMax - iMin + 1));
                     for (int i = 0; i < outputs.Count; i++)
-                        outputs[i].value = Convert.ToInt32(data[i]);
+                        outputs[i].value = Convert.ToInt32(data[outputs[i].id - iMin]);
                     Statistics.ReadSuccess++;
                 }
                 catch (SlaveException)
@@ -591,9 +609,9 @@ namespace PcProtLibrary
                     if ((lMaster == null) || (lMaster.Transport == null))
                         return false;
                     ushort[] data = lMaster.ReadInputRegisters((byte)deviceId, (ushort)iMin, (ushort)(iMax - iMin + 1));
-                    // Indexed by list position as well; with gaps in the ids the values shift.
+                    // Each value is taken at its id's offset from iMin, AI and AO alike.
                     for (int i = 0; i < outputs.Count; i++)
-                        outputs[i].value = data[i];
+                        outputs[i].value = data[outputs[i].id - iMin];
                     Statistics.ReadSuccess++;
                 }
                 catch (SlaveException)
@@ -1061,12 +1079,14 @@ namespace PcProtLibrary
         #endregion
 
         /// <summary>
-        /// Both reads always run; the result is false if either fails.
+        /// All reads (variables, parameters, then the DI, DO and AI of the refresh list) always
+        /// run; the result is false if any fails.
         /// </summary>
         public bool RefreshAll(int deviceId)
         {
             bool refreshed = ReadVars(deviceId, VarsToUpdate);
             if (!ReadParameters(deviceId, VarsToUpdate)) refreshed = false;
+            if (!Read(deviceId, DiToUpdate.Concat(DoToUpdate).Concat(AiToUpdate))) refreshed = false;
 
             return refreshed;
         }
@@ -1096,8 +1116,8 @@ namespace PcProtLibrary
             try
             {
                 // A shorter pause between frames while downloading: 5 ms above 115200 baud, 20 ms
-                // otherwise. This reads com, which is set only for a serial link.
-                if (com.BaudRate > 115200)
+                // otherwise and on a network link (com is set only for a serial link).
+                if (com != null && com.BaudRate > 115200)
                     master.Transport.InterleavePacketsMilliseconds = 5;
                 else
                     master.Transport.InterleavePacketsMilliseconds = 20;

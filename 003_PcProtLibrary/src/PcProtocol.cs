@@ -119,9 +119,10 @@ namespace PcProtLibrary
         {
             return xCom.openSerCom(comStr, baudRate, parity);
         }
+        // As in ModbusProtocol, a network link takes the host in comStr and the TCP port in baudRate.
         public bool Connect(String comStr, int baudRate, Parity parity, bool isTcpIp)
         {
-            if (xCom.openSerCom(comStr, baudRate, parity))
+            if (isTcpIp ? xCom.openTcpCom(comStr, (UInt16)baudRate) : xCom.openSerCom(comStr, baudRate, parity))
             {
                 OnConnectionChanged();
                 return true;
@@ -309,15 +310,15 @@ namespace PcProtLibrary
             bool flagOk = true;
             lock (Mux)
             {
-                // WRITE PAREMETERS
+                // WRITE PAREMETERS (typed as Long: an untyped GesVar writes no value bytes)
                 for (int j = 0; j < gesCmd.nPAr; j++)
                 {
-                    GesVar vPar = new GesVar(generalCommand.idPar[j], gesCmd.parValue[j]);
+                    GesVar vPar = new GesVar(generalCommand.idPar[j], gesCmd.parValue[j], TVarDef.TYPE_LONG);
                     xCom.TxRxCmdWriteVar(vPar, destAdd);
                 }
 
                 // WRITE the command
-                GesVar vCmd = new GesVar(generalCommand.idCmd, gesCmd.bitCmd);
+                GesVar vCmd = new GesVar(generalCommand.idCmd, gesCmd.bitCmd, TVarDef.TYPE_LONG);
                 xCom.TxRxCmdWriteVar(vCmd, destAdd);
                 // The answer variable starts at 1 so the poll runs at least once; the board is
                 // taken as busy while it reads 1.
@@ -590,6 +591,33 @@ namespace PcProtLibrary
         }
 
         //###################################  PROTOCOL INTERFACE ###################################
+        public bool Read(int deviceId, out Info info)
+        {
+            Board board = new Board();
+            board.DeviceId = deviceId;
+            bool ret = getInfoBoard(board);
+            info = board.info;
+            info.Address = deviceId;
+            return ret;
+        }
+        // Reads the whole file in blocks of 500 bytes (a short block is the end of file), or its
+        // first maxLength bytes when maxLength is not negative; null when the open fails.
+        public System.IO.Stream Read(int deviceId, string filename, int addFile, int maxLength = -1)
+        {
+            if (!CmdFileOpen(filename, addFile, 0, false))
+                return null;
+            System.IO.MemoryStream ms = new System.IO.MemoryStream();
+            Byte[] blk = new Byte[500];
+            int cnt = blk.Length;
+            while (cnt == blk.Length && (maxLength < 0 || ms.Length < maxLength))
+            {
+                CmdFileRead(ref blk, ref cnt);
+                ms.Write(blk, 0, maxLength < 0 ? cnt : (int)Math.Min(cnt, maxLength - ms.Length));
+            }
+            CmdFileClose();
+            ms.Position = 0;
+            return ms;
+        }
         public bool Read(int deviceId, IEnumerable<GesIO> dio)
         {
             bool ret = true;
