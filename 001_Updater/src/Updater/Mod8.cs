@@ -441,6 +441,7 @@ namespace Updater
 
             int i;
             uint size = 0;
+            long pos = 0;
             int npause = 0;
             // Rewinds seekable streams so the whole content is sent even if the stream was read
             // before.
@@ -467,7 +468,11 @@ namespace Updater
                     {
                         // Leading and trailing whitespace is dropped and blank lines are skipped,
                         // so they count toward neither the frames nor the size.
-                        string text = fs.ReadLine().Trim();
+                        string line = fs.ReadLine();
+                        string text = line.Trim();
+                        // The reader buffers ahead, so its base stream position is not how far the
+                        // lines have been sent: count the characters read plus a line end instead.
+                        pos += line.Length + 1;
 
                         if (!string.IsNullOrEmpty(text))
                         {
@@ -489,7 +494,7 @@ namespace Updater
                         }
 
                         if (pBar != null)
-                            pBar((int)fs.BaseStream.Position, (int)fs.BaseStream.Length);
+                            pBar((int)Math.Min(pos, fs.BaseStream.Length), (int)fs.BaseStream.Length);
 
                     }
 
