@@ -137,10 +137,10 @@ namespace PcProtLibrary
             {
                 msgDataTx[pmsg++] = _fileName[i];
             }
-            // Length here counts CMD and sub-command; for a 5-char name it is 3+1+4+4+5+1 = 18.
+            // Length counts CMD and sub-command, not itself; for a 5-char name it is 2+1+4+4+5+1 = 17.
             msgDataTx[pmsg++] = 0;
 
-            msgDataTx[0] = (byte)pmsg;
+            msgDataTx[0] = (byte)(pmsg - 1);
             return TxMsgWaitAnsw(ref msgDataTx, dstAdd, ReadTimeout, true);
         }
 
@@ -156,8 +156,8 @@ namespace PcProtLibrary
             byte Cmd = CGES_APP + (byte)GS_APP_FILE.GES_FILE;
             int pbuff = 3;
 
-            // Data begins at index 3, so the length byte is 3 + lenBlk.
-            msgDataTx[0] = (byte)(pbuff + lenBlk);
+            // Data begins at index 3, so the length byte (not counting itself) is 2 + lenBlk.
+            msgDataTx[0] = (byte)(pbuff - 1 + lenBlk);
             msgDataTx[1] = Cmd;
             msgDataTx[2] = (byte)GS_APP_FREAD.GES_FILE_READ_WRITE;
 
@@ -278,7 +278,7 @@ namespace PcProtLibrary
         public bool SendCmdFileClose(byte dstAdd)
         {
             byte Cmd = CGES_APP + (byte)GS_APP_FILE.GES_FILE;
-            int pmsg = 3;
+            int pmsg = 2;
 
             msgDataTx[0] = (byte)pmsg;
             msgDataTx[1] = Cmd;
