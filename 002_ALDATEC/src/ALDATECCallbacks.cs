@@ -11,7 +11,7 @@ namespace ALDATEC
     class VersionVar : GesVar
     {
         internal VersionVar()
-            : base((int) IDVars.Version, 0, TVarDef.U16)
+            : base((int) IDVars.Version, 0, TVarDef.TYPE_USHORT)
         {
         }
 
@@ -32,7 +32,7 @@ namespace ALDATEC
     class ModelVar : GesVar
     {
         internal ModelVar()
-            : base((int) IDVars.Model, 0, TVarDef.U16)
+            : base((int) IDVars.Model, 0, TVarDef.TYPE_USHORT)
         {
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Drawing;
+using System.Globalization;
 using System.Linq;
 using PcProtLibrary;
 using System.Windows.Forms;
@@ -284,7 +285,7 @@ namespace ALDATEC
             // The timer runs from construction, so this check also covers ticks before Init; board
             // is null until then. When it fails every reading shows dashes and the LEDs go off, so
             // stale values are never left on screen.
-            if (board.initialized && board.Protocol.Opened && Visible)
+            if (board != null && board.initialized && board.Protocol.Opened && Visible)
             {
                 GesVar varD_Current = Find(IDVars.D_Current);
                 GesVar varQ_Current = Find(IDVars.Q_Current);
@@ -400,22 +401,22 @@ namespace ALDATEC
             double value;
             // Text that does not parse sends nothing; the key filter still lets through an empty
             // box or a lone '.', and both end here.
-            if (!double.TryParse(setRPM.Text, out value)) return;
+            if (!double.TryParse(setRPM.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out value)) return;
             GesVar sp = GetSpeed();
             // Clamping rewrites the text box, so the operator sees the speed actually sent; both
             // checks parse again so the second compares against the already clamped text.
-            if (double.Parse(setRPM.Text) < inverter.MinSpeed)
+            if (double.Parse(setRPM.Text, CultureInfo.InvariantCulture) < inverter.MinSpeed)
             {
-                setRPM.Text = inverter.MinSpeed.ToString();
+                setRPM.Text = inverter.MinSpeed.ToString(CultureInfo.InvariantCulture);
             }
-            if (double.Parse(setRPM.Text) > inverter.MaxSpeed)
+            if (double.Parse(setRPM.Text, CultureInfo.InvariantCulture) > inverter.MaxSpeed)
             {
-                setRPM.Text = inverter.MaxSpeed.ToString();
+                setRPM.Text = inverter.MaxSpeed.ToString(CultureInfo.InvariantCulture);
             }
             // The 0.05 is added after clamping, so the written value sits just above the typed
             // one; with Multiplier 0.1, 1500 becomes 1500.05 so a value on a 0.1 step is not cut
             // down to the step below if setPrintableValue truncates.
-            sp.setPrintableValue(double.Parse(setRPM.Text) + 0.05);
+            sp.setPrintableValue(double.Parse(setRPM.Text, CultureInfo.InvariantCulture) + 0.05);
             board.Protocol.Write(board.DeviceId, sp);
         }
 

@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 using WeifenLuo.WinFormsUI.Docking;
 using PcProtLibrary;
-using HMI;
 
 
 namespace WMonNet

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using WeifenLuo.WinFormsUI.Docking;
 using PcProtLibrary;
 using BrightIdeasSoftware;
-using HMI;
 
 namespace WMonNet
 {

@@ -2,7 +2,6 @@ using System.Windows.Forms;
 using WeifenLuo.WinFormsUI.Docking;
 using PcProtLibrary;
 
-using HMI;
 namespace WMonNet
 {
     /// <summary>

@@ -167,7 +167,7 @@ namespace WMonNet
             {
                 AxislineStyle = LineStyle.Solid,
                 Position = (axisCount % 2 == 0 ? AxisPosition.Left : AxisPosition.Right),
-                MajorGridlineStyle = (axisCount < 1 ? LineStyle.Dot : LineStyle.Hidden),
+                MajorGridlineStyle = (axisCount < 1 ? LineStyle.Dot : LineStyle.None),
                 Key = axis,
                 Minimum = 0,
                 Unit = axis,

@@ -370,7 +370,8 @@ namespace WMonNet
         if (saveFileDialog.ShowDialog(this) == DialogResult.OK)
         {
           var svgExporter = new OxyPlot.SvgExporter { Width = 1024, Height = 768 };
-          svgExporter.ExportToFile(plot1.Model, saveFileDialog.FileName);
+          using (var stream = System.IO.File.Create(saveFileDialog.FileName))
+            svgExporter.Export(plot1.Model, stream);
         }
       }
     }

@@ -82,7 +82,7 @@ namespace WMonNet
 
         private void button1_Click(object sender, EventArgs e)
         {
-            Close();
+            DialogResult = DialogResult.OK;
 
         }
     }

@@ -149,8 +149,9 @@ namespace WMonNet
                 toolStripUnit.Value = Properties.Settings.Default.DeviceId;
 
             // The last board is restored from settings only when the saved port name looks like an
-            // IP address; for serial ports the board is found later by reading the board info.
-            TBoard boardLast = IsIpAddress(Properties.Settings.Default.ComPortName) ? infoGen.Search(Properties.Settings.Default.nameBoard) : null;
+            // IP address; otherwise the board picked at startup, if any, is shown, and for serial
+            // ports the board is found later by reading the board info.
+            TBoard boardLast = (IsIpAddress(Properties.Settings.Default.ComPortName) ? infoGen.Search(Properties.Settings.Default.nameBoard) : null) ?? gesBoard.DscBoard;
             buildMenuBoards(boardLast);
 
             //connessione
@@ -777,7 +778,7 @@ namespace WMonNet
                     if (!isTcpIp)
                     {
                         Info info = new Info();
-                        if (Board.Protocol.Read(unitID, ref info))
+                        if (Board.Protocol.Read(unitID, out info))
                         {
                             // Board search order: same board and exact version; then, unless
                             // MatchBoardVersion is set, the highest profile version not above the

@@ -20,12 +20,12 @@ namespace WMonNet.Components
                 // Types not listed leave f.Type null.
                 switch (var.type)
                 {
-                    case TVarDef.ELVTDEF_REAL32: f.Type = typeof(float); break;
-                    case TVarDef.ELVTDEF_SINT32: f.Type = typeof(int); break;
-                    case TVarDef.ELVTDEF_SINT16: f.Type = typeof(short); break;
-                    case TVarDef.ELVTDEF_UINT32: f.Type = typeof(uint); break;
-                    case TVarDef.ELVTDEF_UINT16: f.Type = typeof(ushort); break;
-                    case TVarDef.ELVTDEF_STRING: f.Type = typeof(string); break;
+                    case TVarDef.TYPE_FLOAT: f.Type = typeof(float); break;
+                    case TVarDef.TYPE_LONG: f.Type = typeof(int); break;
+                    case TVarDef.TYPE_SHORT: f.Type = typeof(short); break;
+                    case TVarDef.TYPE_ULONG: f.Type = typeof(uint); break;
+                    case TVarDef.TYPE_USHORT: f.Type = typeof(ushort); break;
+                    case TVarDef.TYPE_STR_ASCII: f.Type = typeof(string); break;
                 }
 
                 fields.Add(f);

@@ -32,6 +32,11 @@ namespace WMonNet.Controller
             return Var.ToString();
         }
         public bool Visible { get { return Var.Visible; } }
+        public int idVar { get { return Var.idVar; } }
+        public string Descriptor { get { return Var.Descriptor; } }
+        public string MeasureUnit { get { return Var.MeasureUnit; } }
+        public double PrintableValue { get { return Var.PrintableValue; } }
+        public double scale { get { return Var.scale; } set { Var.scale = value; } }
     }
 
     static class GesVarUtility

@@ -28,7 +28,8 @@ namespace WMonNet.Controller
 
                 foreach (String n in assemblyParts)
                 {
-                    if (n.IndexOf("Culture") >= 0)
+                    // "Culture=neutral" is no culture: CultureInfo would throw on it.
+                    if (n.IndexOf("Culture") >= 0 && n.IndexOf("neutral") < 0)
                     {
                         String assemblyCultureString = n.Substring(n.IndexOf('=') + 1);
                         assemblyCulture = CultureInfo.GetCultureInfo(assemblyCultureString);
@@ -117,7 +118,7 @@ namespace WMonNet.Controller
 
                 try
                 {
-                    Assembly a = Assembly.Load(file);
+                    Assembly a = Assembly.Load(f);
                     if (a != null)
                     {
                         Plugin plugin = new Plugin();
