@@ -16,7 +16,7 @@ namespace WeifenLuo.WinFormsUI.Docking
         DockPanelExtender.IPaneIndicatorFactory, DockPanelExtender.IPanelIndicatorFactory
     {
         public AutoHideStripBase CreateAutoHideStrip(DockPanel panel) { return new PlainAutoHideStrip(panel); }
-        public DockPanel.AutoHideWindowControl CreateAutoHideWindow(DockPanel panel) { return new DockPanel.AutoHideWindowControl(panel); }
+        public DockPanel.AutoHideWindowControl CreateAutoHideWindow(DockPanel panel) { return new PlainAutoHideWindow(panel); }
         public DockPaneCaptionBase CreateDockPaneCaption(DockPane pane) { return new PlainDockPaneCaption(pane); }
         public DockPaneStripBase CreateDockPaneStrip(DockPane pane) { return new PlainDockPaneStrip(pane); }
         public DockPane.SplitterControlBase CreateSplitterControl(DockPane pane) { return new DockPane.SplitterControlBase(pane); }
@@ -41,6 +41,28 @@ namespace WeifenLuo.WinFormsUI.Docking
     internal class PlainDockWindow : DockWindow
     {
         public PlainDockWindow(DockPanel panel, DockState state) : base(panel, state) { }
+    }
+
+    /// <summary>The window an auto-hidden pane slides out in: the pane, and the splitter on the
+    /// side facing the document area.</summary>
+    internal class PlainAutoHideWindow : DockPanel.AutoHideWindowControl
+    {
+        public PlainAutoHideWindow(DockPanel panel) : base(panel) { }
+
+        protected override void OnLayout(LayoutEventArgs e)
+        {
+            Rectangle r = ClientRectangle;
+            int size = DockPanel.Theme.Measures.AutoHideSplitterSize;
+            m_splitter.Bounds = DockState == DockState.DockLeftAutoHide ? new Rectangle(r.Right - size, 0, size, r.Height)
+                : DockState == DockState.DockRightAutoHide ? new Rectangle(0, 0, size, r.Height)
+                : DockState == DockState.DockTopAutoHide ? new Rectangle(0, r.Bottom - size, r.Width, size)
+                : new Rectangle(0, 0, r.Width, size);
+            foreach (Control c in Controls)
+                if (c is DockPane) c.Bounds = DisplayingRectangle;
+            // Every auto-hidden pane lives here; the active one is put in front of the others.
+            if (ActivePane != null && Controls.GetChildIndex(ActivePane) != 0) ActivePane.BringToFront();
+            base.OnLayout(e);
+        }
     }
 
     /// <summary>The bar between a dock window and the document area; dragging it resizes.</summary>
@@ -245,7 +267,7 @@ namespace WeifenLuo.WinFormsUI.Docking
                         using (var pen = new Pen(text, 1.6f))
                         {
                             Rectangle c = CloseBox(rects[i]);
-                            e.Graphics.FillRectangle(new SolidBrush(back), rects[i]);
+                            PlainFactories.Fill(e.Graphics, back, rects[i]);
                             e.Graphics.DrawLine(pen, c.X + 4, c.Y + 4, c.Right - 5, c.Bottom - 5);
                             e.Graphics.DrawLine(pen, c.Right - 5, c.Y + 4, c.X + 4, c.Bottom - 5);
                         }
@@ -329,17 +351,22 @@ namespace WeifenLuo.WinFormsUI.Docking
             AutoHideStripPalette colors = DockPanel.Theme.ColorPalette.AutoHideStripDefault;
             PlainFactories.Fill(e.Graphics, DockPanel.Theme.ColorPalette.MainWindowActive.Background, ClientRectangle);
             using (var border = new Pen(colors.Border))
-            using (var text = new SolidBrush(colors.Text))
-            using (var vertical = new StringFormat(StringFormatFlags.DirectionVertical) { LineAlignment = StringAlignment.Center })
-            using (var horizontal = new StringFormat { LineAlignment = StringAlignment.Center })
                 foreach (var t in Layout())
                 {
                     Rectangle r = t.Value;
                     PlainFactories.Fill(e.Graphics, colors.Background, r);
                     e.Graphics.DrawRectangle(border, r.X, r.Y, r.Width - 1, r.Height - 1);
-                    bool isVertical = r.Height > r.Width && r.Width < 40;
-                    e.Graphics.DrawString(t.Key.Content.DockHandler.TabText, Font, text,
-                        new RectangleF(r.X + (isVertical ? 2 : 8), r.Y + (isVertical ? 8 : 0), r.Width, r.Height), isVertical ? vertical : horizontal);
+                    // Tabs on the left and right edges are taller than wide: their text runs downwards.
+                    bool vertical = r.Height > r.Width && r.Width < 40;
+                    GraphicsState state = e.Graphics.Save();
+                    if (vertical)
+                    {
+                        e.Graphics.TranslateTransform(r.Right, r.Y);
+                        e.Graphics.RotateTransform(90);
+                        r = new Rectangle(0, 0, r.Height, r.Width);
+                    }
+                    PlainFactories.DrawText(e.Graphics, t.Key.Content.DockHandler.TabText, Font, new Rectangle(r.X + 8, r.Y, r.Width - 8, r.Height), colors.Text);
+                    e.Graphics.Restore(state);
                 }
         }
     }

@@ -34,6 +34,13 @@ namespace WMonNet
             gridParameters.Columns[0].ReadOnly = true;
             gridParameters.Dock = DockStyle.Bottom;
 
+            gridCommands.SelectionChanged += (s, e) =>
+            {
+                gridParameters.Rows.Clear();
+                if (Selected != null)
+                    for (int j = 0; j < Selected.cmd.nPAr; j++)
+                        gridParameters.Rows.Add(Selected.cmd.parDsc[j], Selected.cmd.parValue[j]);
+            };
             foreach (var c in commands)
             {
                 // A parameter with a default in the dictionary starts from it.
@@ -42,14 +49,6 @@ namespace WMonNet
                         c.cmd.parValue[j] = c.parDefValue[j];
                 gridCommands.Rows.Add(c.commandName ?? c.cmd.commandName, c.description ?? c.cmd.description, "");
             }
-
-            gridCommands.SelectionChanged += (s, e) =>
-            {
-                gridParameters.Rows.Clear();
-                if (Selected != null)
-                    for (int j = 0; j < Selected.cmd.nPAr; j++)
-                        gridParameters.Rows.Add(Selected.cmd.parDsc[j], Selected.cmd.parValue[j]);
-            };
             gridParameters.CellValidating += (s, e) =>
             {
                 int value;

@@ -4,7 +4,8 @@ using PcProtLibrary;
 namespace WMonNet
 {
     /// <summary>
-    /// Shows the selected board profile and what the connected board reported in its Info.
+    /// Shows the selected board profile and what the connected board reported in its Info; the IO
+    /// counts are those of the board's IO lists (from Info, or from the dictionary over Modbus).
     /// </summary>
     public class FormInfo : Form
     {
@@ -24,10 +25,10 @@ namespace WMonNet
                 { "Software version", string.Format("{0}.{1}", info.Version, info.vers_sw_revision) },
                 { "Protocol version", string.Format("{0}.{1}", info.ver_prot_h, info.ver_prot_l) },
                 { "Unit", board.DeviceId.ToString() },
-                { "Digital inputs", info.n_dinput.ToString() },
-                { "Digital outputs", info.n_doutput.ToString() },
-                { "Analog inputs", info.n_ainput.ToString() },
-                { "Analog outputs", info.n_aoutput.ToString() },
+                { "Digital inputs", board.DIList.Count.ToString() },
+                { "Digital outputs", board.DOList.Count.ToString() },
+                { "Analog inputs", board.AIList.Count.ToString() },
+                { "Analog outputs", board.AOList.Count.ToString() },
                 { "Connection", connection } };
             for (int i = 0; i < rows.GetLength(0); i++)
                 list.Items.Add(new ListViewItem(new[] { rows[i, 0], rows[i, 1] }));

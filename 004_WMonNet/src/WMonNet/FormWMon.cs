@@ -1613,8 +1613,8 @@ namespace WMonNet
             if (Board != null && Board.Protocol != null && Board.Protocol.Opened)
             {
                 _thread.Abort();
-                while (_thread.ThreadState != ThreadState.Aborted)
-                    Thread.Sleep(100);
+                // Join, as an ended thread's state is Stopped (with other flags), never Aborted alone.
+                _thread.Join();
                 Board.Protocol.Close();
             }
         }
