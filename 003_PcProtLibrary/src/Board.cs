@@ -29,6 +29,8 @@ namespace PcProtLibrary
         /// info carries no IO counts (ModbusProtocol reads none).
         /// </summary>
         public IList<GesIO> IOList;
+        /// <summary>The commands of the dictionary's cmdTable.</summary>
+        public GesCommandList CmdList;
         private IProtocol _protocol;
 
         public event EventHandler BoardInitialized;
@@ -71,6 +73,7 @@ namespace PcProtLibrary
             AOList = new List<GesIO>();
             FileList = new List<GesFile>();
             IOList = new List<GesIO>();
+            CmdList = new GesCommandList();
             DeviceId = 1;
         }
 
@@ -283,6 +286,16 @@ namespace PcProtLibrary
                     var gesFile = LoadXmlDataFile(nn);
                     if (gesFile != null)
                         FileList.Add(gesFile);
+                }
+                // <cmdItem Id="idCommand"><name>..</name><bitCmd>..</bitCmd><nPar>n</nPar>
+                // <parDsc1>..</parDsc1>..<description>..</description>
+                foreach (XmlNode nn in doc.SelectNodes("/config/cmdTable/cmdItem"))
+                {
+                    var cmd = new GesCommand(ToInt32(nn["bitCmd"]?.InnerText), ToInt32(nn["nPar"]?.InnerText)) { idCommand = ToInt32(nn.Attributes["Id"].Value),
+                        commandName = nn["name"]?.InnerText, description = nn["description"]?.InnerText };
+                    for (int j = 0; j < cmd.nPAr; j++)
+                        cmd.parDsc[j] = nn["parDsc" + (j + 1)]?.InnerText;
+                    CmdList.Add(cmd);
                 }
             }
             catch

@@ -82,8 +82,6 @@ namespace WMonNet
         {
             if (var == null)
                 return string.Empty;
-            // A copy is read, so the connected board's own variable keeps its value.
-            var = var.Clone() as GesVar;
             return protocol.Read(id, var) ? var.strValue : string.Empty;
         }
 

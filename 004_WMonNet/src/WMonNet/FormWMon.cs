@@ -337,6 +337,19 @@ namespace WMonNet
             iOToolStripMenuItem.Visible = dINToolStripMenuItem.Visible || dOUTToolStripMenuItem.Visible
                 || analogINToolStripMenuItem.Visible || analogOUTToolStripMenuItem.Visible;
 
+            // Commands of the dictionary's cmdTable; each config.xml menuCmd is a Commands sub-menu.
+            cmdBoardList = new DscCommandList();
+            Board.CmdList.ForEach(c => cmdBoardList.Add(new DscCommand(ref c)));
+            commandsToolStripMenuItem.DropDownItems.Clear();
+            commandsToolStripMenuItem.Visible = cmdBoardList.Count > 0;
+            if (File.Exists(board.config))
+            {
+                XmlDocument cfg = new XmlDocument();
+                cfg.Load(board.config);
+                foreach (XmlNode n in cfg.SelectNodes("/config/menuCmds/menuCmd"))
+                    InsertMenuItemCommand(n.Attributes["name"].Value);
+            }
+
             formDI.Board = Board;
             formDI.IoList = Board.DIList;
             formDO.Board = Board;
@@ -1421,7 +1434,8 @@ namespace WMonNet
 
         private void showToolStripMenuItem_Paint(object sender, PaintEventArgs e)
         {
-            commandScriptToolStripMenuItem.Visible = (commandScriptToolStripMenuItem.DropDownItems.Count > 0) && gesBoard.isSuperUser;
+            // A script runs the board's commands, so it is offered when the board has some.
+            commandScriptToolStripMenuItem.Visible = (cmdBoardList.Count > 0) && gesBoard.isSuperUser;
         }
 
         private void timer1_Tick(object sender, EventArgs e)
@@ -1612,9 +1626,12 @@ namespace WMonNet
 
             if (Board != null && Board.Protocol != null && Board.Protocol.Opened)
             {
+                // An ended thread's state is Stopped (with other flags), never Aborted alone, so it is
+                // joined; Mono may keep the abort pending, so the shutdown event also ends the loop and
+                // the wait is bounded (the worker may be blocked in an Invoke to this thread).
+                _shutdownEvent.Set();
                 _thread.Abort();
-                // Join, as an ended thread's state is Stopped (with other flags), never Aborted alone.
-                _thread.Join();
+                _thread.Join(1000);
                 Board.Protocol.Close();
             }
         }
