@@ -9,6 +9,13 @@ namespace System.Windows.Forms
         {
         }
 
+        // The up-down fills the item, as the designer sizes the item.
+        protected override void OnBoundsChanged()
+        {
+            base.OnBoundsChanged();
+            Control.Size = Size;
+        }
+
         public NumericUpDown NumericUpDown
         {
             get { return (NumericUpDown)Control; }
