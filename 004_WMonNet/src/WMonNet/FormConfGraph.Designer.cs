@@ -187,8 +187,8 @@ namespace WMonNet
             // 
             resources.ApplyResources(tableLayoutPanel1, "tableLayoutPanel1");
             tableLayoutPanel1.Controls.Add(label11, 0, 8);
-            tableLayoutPanel1.Controls.Add(comboBox8, 0, 8);
-            tableLayoutPanel1.Controls.Add(numericUpDown8, 0, 8);
+            tableLayoutPanel1.Controls.Add(comboBox8, 1, 8);
+            tableLayoutPanel1.Controls.Add(numericUpDown8, 2, 8);
             tableLayoutPanel1.Controls.Add(label7, 0, 6);
             tableLayoutPanel1.Controls.Add(comboBox6, 1, 6);
             tableLayoutPanel1.Controls.Add(label6, 0, 5);

@@ -302,6 +302,9 @@ namespace WMonNet
 
     private void checkBoxFFT_CheckedChanged(object sender, EventArgs e)
     {
+      // Nothing to transform before a record is loaded.
+      if (records == null || records.Count == 0)
+        return;
       if (formDFT != null)
       {
         if (!formDFT.Visible || formDFT.DockPanel == null || formDFT.DockState == DockState.Unknown)
@@ -380,6 +383,8 @@ namespace WMonNet
     {
       using (SaveFileDialog saveFileDialog = new SaveFileDialog())
       {
+        if (header == null)
+          return;
         saveFileDialog.Filter = "CSV file|*.csv";
         saveFileDialog.DefaultExt = ".csv";
         if (saveFileDialog.ShowDialog(this) == DialogResult.OK)

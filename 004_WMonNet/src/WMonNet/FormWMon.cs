@@ -241,12 +241,14 @@ namespace WMonNet
         }
 
         /// <summary>
-        /// Switches the active board profile. Order matters: old plugin pages and menu items are
-        /// freed, a new Board is built from the dictionary while polling is paused, then the child
-        /// forms are rebound, plugins loaded and the saved layout restored.
+        /// Switches the active board profile. Order matters: the old layout is saved, old plugin
+        /// pages and menu items are freed, a new Board is built from the dictionary while polling
+        /// is paused, then the child forms are rebound, plugins loaded and the saved layout restored.
         /// </summary>
         private void SelectBoard(TBoard board)
         {
+            // The layout of the board shown so far (none before the first selection) is kept.
+            Save(formVar.dscBoard);
             if (gesBoard.DscBoard != null)
                 if (gesBoard.DscBoard.Plugins != null)
                 {
@@ -268,8 +270,8 @@ namespace WMonNet
                         }
                     }
 
-                    // free plugin resources
-                    DscBoard.Plugins = null;
+                    // free plugin resources (the combo already shows the new board)
+                    gesBoard.DscBoard.Plugins = null;
                 }
 
             var appVersion = gesBoard.user != null ? gesBoard.user.Name : null;
@@ -329,13 +331,18 @@ namespace WMonNet
             }
 
             //abilito o disabilito uso i/o
-
+            // initBoardInfo fills the IO lists later, on the polling thread, so the menu is
+            // computed again on the UI thread each time the board is initialized.
+            MethodInvoker showIO = () => {
             dINToolStripMenuItem.Visible = !Board.DIList.IsEmpty();
             dOUTToolStripMenuItem.Visible = !Board.DOList.IsEmpty();
             analogINToolStripMenuItem.Visible = !Board.AIList.IsEmpty();
             analogOUTToolStripMenuItem.Visible = !Board.AOList.IsEmpty();
-            iOToolStripMenuItem.Visible = dINToolStripMenuItem.Visible || dOUTToolStripMenuItem.Visible
-                || analogINToolStripMenuItem.Visible || analogOUTToolStripMenuItem.Visible;
+            iOToolStripMenuItem.Visible = dINToolStripMenuItem.Available || dOUTToolStripMenuItem.Available
+                || analogINToolStripMenuItem.Available || analogOUTToolStripMenuItem.Available;
+            };
+            showIO();
+            Board.BoardInitialized += (s, e) => { if (InvokeRequired) BeginInvoke(showIO); else showIO(); };
 
             // Commands of the dictionary's cmdTable; each config.xml menuCmd is a Commands sub-menu.
             cmdBoardList = new DscCommandList();
@@ -929,10 +936,8 @@ namespace WMonNet
                         XmlNode list = doc.SelectNodes(search)[0];
                         if (g_dict == null)
                         {
-                            // New entries are always created as varItem, under parTable too; the
-                            // Id attribute is then set on the last node matching searchList, which
-                            // is the node just added.
-                            XmlElement node = doc.CreateElement("varItem");
+                            // A new entry is a parItem or varItem of its own table, with its own Id.
+                            XmlElement node = doc.CreateElement(g.IsParameter ? "parItem" : "varItem");
 
                             XmlElement xdescriptor = doc.CreateElement("descriptor");
                             XmlElement xtype = doc.CreateElement("type");
@@ -953,10 +958,11 @@ namespace WMonNet
                             XmlText xtxtdescriptor = doc.CreateTextNode(description);
                             // Insert in document
                             xdescriptor.AppendChild(xtxtdescriptor);
-                            xtype.AppendChild(doc.CreateTextNode(g.type.ToString()));
+                            xtype.AppendChild(doc.CreateTextNode(g.type.ToDescription()));   // the name the dictionary reads back
                             xlen.AppendChild(doc.CreateTextNode(g.len.ToString()));
+                            // The dictionary holds raw values (getValue would scale by Multiplier).
                             if (g.isNumber())
-                                xvalue.AppendChild(doc.CreateTextNode(g.getValue()));
+                                xvalue.AppendChild(doc.CreateTextNode(g.value.ToString()));
                             else
                                 xvalue.AppendChild(doc.CreateTextNode(g.getString()));
                             // New entries get min and max of 0 and write false.
@@ -968,8 +974,7 @@ namespace WMonNet
 
                             XmlAttribute attributeId = doc.CreateAttribute("Id");
                             attributeId.Value = g.idVar.ToString();
-                            XmlNodeList varList = doc.SelectNodes(searchList);
-                            varList[varList.Count - 1].Attributes.SetNamedItem(attributeId);
+                            node.Attributes.SetNamedItem(attributeId);
                         }
                         else if (updateValue)
                         {
@@ -986,7 +991,7 @@ namespace WMonNet
                                     if (Convert.ToInt32(node.Attributes.GetNamedItem("Id").Value) == g.idVar)
                                     {
                                         if (g.isNumber())
-                                            node["value"].InnerText = g.getValue();
+                                            node["value"].InnerText = g.value.ToString();
                                         else
                                             node["value"].InnerText = g.getString();
                                         find = true;
@@ -1248,24 +1253,24 @@ namespace WMonNet
             // values are polled.
             Board.Protocol.InsertIntoRefreshList(Board.DIList);
 
-            formDI.Show();
+            Activate(formDI, DockState.DockRight);
         }
 
         private void dOUTToolStripMenuItem_Click(object sender, EventArgs e)
         {
             Board.Protocol.InsertIntoRefreshList(Board.DOList);
 
-            formDO.Show();
+            Activate(formDO, DockState.DockRight);
         }
 
         private void analogINToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            formAI.Show();
+            Activate(formAI, DockState.DockRight);
         }
 
         private void analogOUTToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            formAO.Show();
+            Activate(formAO, DockState.DockRight);
         }
 
         private void uploadToolStripMenuItem_Click(object sender, EventArgs e)
@@ -1633,6 +1638,7 @@ namespace WMonNet
                 _thread.Abort();
                 _thread.Join(1000);
                 Board.Protocol.Close();
+                recorder.Close();
             }
         }
 
@@ -1682,6 +1688,12 @@ namespace WMonNet
             {
                 return formLog;
             }
+            else if (persistString.IndexOf(typeof(FormOscilloscope).Name) >= 0)
+            {
+                // A spectrum (FFT) window saves the same string; only the first entry, met before
+                // the oscilloscope is placed, is the oscilloscope.
+                return formOscilloscope.DockPanel == null ? formOscilloscope : null;
+            }
             else if (DscBoard.Plugins != null)
             {
                 foreach (var plugin in DscBoard.Plugins)
@@ -1703,10 +1715,10 @@ namespace WMonNet
         {
             bool isTcpIp = false;
 
+            // The polling thread closes the port and the record file between two reads.
             if (Board != null && Board.Protocol != null && Board.Protocol.Opened)
             {
-                Board.Protocol.Close();
-                Pause();
+                reqEndCom = true;
                 return;
             }
             
@@ -1811,11 +1823,13 @@ namespace WMonNet
                 if (toolStripComboBoxBaud.SelectedItem != null)
                     w.Speed = Int32.Parse((string)toolStripComboBoxBaud.SelectedItem);
 
-                if (cbSerialPort.SelectedItem != null)
+                // Only a serial port goes to the loader, not the "TCP:ip:port" entry.
+                bool isTcpIp = cbSerialPort.SelectedItem != null && cbSerialPort.SelectedItem.ToString().StartsWith("TCP:");
+                if (cbSerialPort.SelectedItem != null && !isTcpIp)
                     w.Serial = cbSerialPort.SelectedItem as COMPortInfo;
 
-                // The port is freed during the firmware update and reopened afterwards over serial
-                // only if it was open before.
+                // The link is freed during the firmware update and reopened afterwards, serial or
+                // TCP as chosen, only if it was open before.
                 if (Board.Protocol != null && Board.Protocol.Opened)
                 {
                     closeCom = true;
@@ -1825,7 +1839,7 @@ namespace WMonNet
                 w.ShowDialog(this);
 
                 if (closeCom)
-                    Connect(false);
+                    Connect(isTcpIp);
             }
         }
 
@@ -1870,11 +1884,16 @@ namespace WMonNet
             try
             {
                 Pause();
-                if (!Board.Protocol.Opened)
+                if (Board.Protocol != null && !Board.Protocol.Opened)
                     Connect(false);
+                // Connect resumes polling; the dialog must have the link alone.
+                Pause();
 
-                if (!Board.Protocol.Opened)
+                if (Board.Protocol == null || !Board.Protocol.Opened)
+                {
+                    MessageBox.Show(this, "Connect to a board first", "Find units", MessageBoxButtons.OK, MessageBoxIcon.Information);
                     return;
+                }
 
                 using (FormUnits fUnits = new FormUnits(Board.Protocol, optModelVar, optVersionVar))
                 {

@@ -1,0 +1,216 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.IO.Ports;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using BoardSim;
+using BrightIdeasSoftware;
+using PcProtLibrary;
+using WeifenLuo.WinFormsUI.Docking;
+using WMonNet.Controller;
+using Xunit;
+
+namespace WMonNet.Tests
+{
+    // WMonNet's IO windows, graph, oscilloscope, layout, board translations and recorder, against the
+    // board stand-in over Modbus TCP.
+    public class MonitorTests : IDisposable
+    {
+        readonly BoardState state = new BoardState(Path.Combine(ModbusProtocolTests.BoardDir, "dictionary.xml")) { Log = TextWriter.Null };
+        readonly ModbusServer server;
+        readonly Board board = new Board();
+        FormWMon form;
+
+        public MonitorTests()
+        {
+            server = new ModbusServer(state, 1);
+            server.Start(0);
+            board.Protocol = new ModbusProtocol();
+            board.Protocol.Connect("127.0.0.1", server.Port, Parity.None, true);
+            for (int i = 0; i < 100 && !board.Protocol.Opened; i++)
+                Thread.Sleep(20);
+            var dict = new List<GesVar>();
+            board.LoadXmlDataDict(Path.Combine(ModbusProtocolTests.BoardDir, "dictionary.xml"), dict);
+            board.fillFromDictionary(dict, true, true);
+        }
+
+        public void Dispose()
+        {
+            if (form != null)
+            {
+                form.Stop();
+                ((BoardWrapper)Field(form, "bw")).Board.Protocol?.Close();
+                form.Dispose();
+            }
+            board.Protocol.Close();
+            server.Stop();
+        }
+
+        static object Field(object o, string name, Type type = null)
+        {
+            return (type ?? o.GetType()).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+        }
+
+        static object Call(object o, string name, params object[] args)
+        {
+            return o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance, null,
+                args.Select(a => a == null ? typeof(object) : a.GetType()).ToArray(), null).Invoke(o, args);
+        }
+
+        static bool Wait(Func<bool> done)
+        {
+            for (int i = 0; i < 250 && !done(); i++)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+            return done();
+        }
+
+        [Fact]
+        public void IoWindowsArePolledByIdAndWriteAToggleAndAnAnalogOutput()
+        {
+            var formDO = new FormDO("DO", true) { Board = board };
+            var formAO = new FormAO("AO", true) { Board = board };
+            var formAI = new FormAI("AI", false) { Board = board };
+            formDO.IoList = board.DOList;
+            formAO.IoList = board.AOList;
+            formAI.IoList = board.AIList;
+            board.initBoardInfo();
+            board.initBoardInfo();
+            state.DO[2] = true;
+            state.AI[101] = 333;
+
+            Assert.True(board.Protocol.RefreshAll(1));
+
+            Assert.Equal(3, board.DOList.Count);
+            Assert.Equal(new[] { 0, 1, 1 }, board.DOList.Select(o => o.value));
+            Assert.Equal(new[] { 512, 333 }, board.AIList.Select(o => o.value));
+            ((OLVColumn)Field(formDO, "olvColumnValue", typeof(FormDIO))).AspectPutter(board.DOList[0], true);
+            ((OLVColumn)Field(formAO, "olvColumnValue", typeof(FormAnalog))).AspectPutter(board.AOList[0], 777);
+            Assert.True(state.DO[1]);
+            Assert.Equal(777, state.AO[110]);
+            board.AOList[0].value = 0;
+            Assert.True(board.Protocol.Read(1, board.AOList));
+            Assert.Equal(777, board.AOList[0].value);
+        }
+
+        [Fact]
+        public void GraphDrawsTheConfiguredVariablesAndAColouredOne()
+        {
+            var settings = Properties.Settings.Default;
+            int[] saved = { settings.idVar1, settings.idVar2, settings.PollingInterval };
+            try
+            {
+                using (var conf = new FormConfGraph(board.varList))
+                {
+                    conf.Show();
+                    ((ComboBox)Field(conf, "comboBox1")).SelectedItem = board.varList.Search(2);
+                    ((ComboBox)Field(conf, "comboBox2")).SelectedItem = board.varList.Search(3);
+                    ((NumericUpDown)Field(conf, "pollingInterval")).Value = 350;
+                    Call(conf, "buttonOk_Click", null, EventArgs.Empty);
+                }
+                Assert.Equal(new[] { 2, 3, 350 }, new[] { settings.idVar1, settings.idVar2, settings.PollingInterval });
+                var bw = new BoardWrapper(board);
+                var graph = new FormGraph { Board = bw };
+                bw.Vars.search(13).Color = System.Drawing.Color.Red;
+                graph.AddItem(bw.Vars.search(13));
+                Assert.True(board.Protocol.RefreshAll(1));
+                graph.addDataChartDel();
+
+                Assert.Equal(new[] { 1500.0, 1495, 2300 }, graph.plot1.Model.Series.Cast<OxyPlot.Series.LineSeries>().Select(s => s.Points.Single().Y));
+            }
+            finally
+            {
+                settings.idVar1 = saved[0];
+                settings.idVar2 = saved[1];
+                settings.PollingInterval = saved[2];
+                settings.Save();
+            }
+        }
+
+        [Fact]
+        public void OscilloscopeHandlersWaitForARecordThenDrawItAndItsSpectrum()
+        {
+            Connect();
+            var osc = (FormOscilloscope)Field(form, "formOscilloscope");
+            osc.Show((DockPanel)Field(form, "dockPanel1"));
+            Call(osc, "checkBoxFFT_CheckedChanged", null, EventArgs.Empty);
+            Call(osc, "exportAsCSVToolStripMenuItem_Click", null, EventArgs.Empty);
+            osc.Header = new List<FormWMon.Header> { new FormWMon.Header { Label = "Speed", UM = "rpm", Size = 16 } };
+            osc.Records = Enumerable.Range(0, 8).Select(i => new FormWMon.Record { i % 2 == 0 ? 10 : 20 }).ToList();
+
+            Call(osc, "checkBoxFFT_CheckedChanged", null, EventArgs.Empty);
+
+            Assert.Equal(8, ((OxyPlot.Series.LineSeries)osc.plot1.Model.Series[0]).Points.Count);
+            var dft = (FormOscilloscope)Field(osc, "formDFT");
+            Assert.Equal(new[] { 15.0, 0, 0, 0 }, ((OxyPlot.Series.LineSeries)dft.plot1.Model.Series[0]).Points.Select(p => Math.Round(p.Y, 3)).Take(4));
+            dft.Dispose();
+        }
+
+        // The main window on the sample board, connected by TCP to the stand-in.
+        FormWMon Connect()
+        {
+            string cwd = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = Path.GetDirectoryName(Path.GetDirectoryName(ModbusProtocolTests.BoardDir));
+            try { form = new FormWMon(); }
+            finally { Environment.CurrentDirectory = cwd; }
+            ((ToolStripComboBox)Field(form, "toolStripComboBoxBoard")).SelectedIndex = 0;
+            ((TcpIpInfo)Field(form, "tcp")).port = (ushort)server.Port;
+            Call(form, "Connect", true);
+            return form;
+        }
+
+        [Fact]
+        public void IoMenuShowsAfterInitAndTheRecordIsClosedOnDisconnect()
+        {
+            Connect();
+            object recorder = null;
+            Assert.True(Wait(() => ((ToolStripMenuItem)Field(form, "iOToolStripMenuItem")).Available));
+            Assert.True(Wait(() => (recorder = Field(form, "recorder")) != null && Field(recorder, "writer") != null));
+            var file = (FileStream)((StreamWriter)Field(recorder, "writer")).BaseStream;
+
+            Call(form, "toolStripButtonConnect_Click", null, EventArgs.Empty);
+
+            Assert.True(Wait(() => Field(recorder, "writer") == null));
+            string[] lines = File.ReadAllLines(file.Name);
+            Assert.StartsWith("time;Version;Model;Target RPM", lines[0]);
+            Assert.Equal("1500", lines[1].Split(';')[3]);
+            File.Delete(file.Name);
+        }
+
+        [Fact]
+        public void LayoutSaveAndRestoreKeepTheOscilloscopeOnce()
+        {
+            Connect();
+            var panel = (DockPanel)Field(form, "dockPanel1");
+            var osc = (FormOscilloscope)Field(form, "formOscilloscope");
+            var tboard = (TBoard)((ToolStripComboBox)Field(form, "toolStripComboBoxBoard")).SelectedItem;
+            osc.Show(panel, DockState.Document);
+            var spectrum = new FormOscilloscope();
+            spectrum.Show(panel, DockState.Document);
+
+            form.Save(tboard);
+            form.Restore(tboard);
+
+            Assert.Same(panel, osc.DockPanel);
+            Assert.Equal(DockState.Document, osc.DockState);
+            Assert.Null(spectrum.DockPanel);
+        }
+
+        [Fact]
+        public void BoardTextsAreTranslatedFromThePoCatalogues()
+        {
+            var tboard = new TBoard(Path.Combine(ModbusProtocolTests.BoardDir, "dictionary.xml"), null) { boardPath = ModbusProtocolTests.BoardDir };
+            var it = new CultureInfo("it-IT");
+
+            Assert.Equal("Giri minimi", Gettext.MachineStrings.T(tboard, it, "Min speed"));
+            Assert.Equal("Giri richiesti", Gettext.MachineStrings.T(tboard, it, "Target RPM"));
+            Assert.Equal("Model", Gettext.MachineStrings.T(tboard, it, "Model"));
+        }
+    }
+}
