@@ -2,37 +2,27 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.Serialization;
 using System.Windows.Forms;
-using BoardSim;
 using PcProtLibrary;
-using WMonNet.Controller;
 using Xunit;
+using static WMonNet.Tests.StandIn;
 
 namespace WMonNet.Tests
 {
     // FormWMon's File > Save descriptor and Tools > Parameter backup, against the board stand-in over Modbus TCP.
     public class MenuJobsTests
     {
-        static readonly string Dictionary = Path.Combine(ModbusProtocolTests.BoardDir, "dictionary.xml");
-
         [Fact]
         public void SavedDescriptorHoldsTheCurrentValuesAndTheNewEntry()
         {
             var board = new Board();
-            var dict = new List<GesVar>();
-            board.LoadXmlDataDict(Dictionary, dict);
-            board.fillFromDictionary(dict, true, true);
+            var dict = Load(board);
             board.parList.Search(66).setValue(new ushort[] { 1505 }, 0);   // read from the board: Speed reference, multiplier 0.1
             board.parList.Add(new GesVar(99, 7, TVarDef.TYPE_USHORT) { IsParameter = true });
             string copy = Path.GetTempFileName();
             File.Copy(Dictionary, copy, true);
-            var wmon = (FormWMon)FormatterServices.GetUninitializedObject(typeof(FormWMon));
-            GC.SuppressFinalize(wmon);
 
-            typeof(FormWMon).GetMethod("updateXmlFrom", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(wmon, new object[] { copy, board.parList, dict, true });
+            Call(BareWMon(), "updateXmlFrom", copy, board.parList, dict, true);
 
             var saved = new List<GesVar>();
             new Board().LoadXmlDataDict(copy, saved);
@@ -46,28 +36,20 @@ namespace WMonNet.Tests
         [Fact]
         public void ParameterBackupRoundTripsThroughTheRestore()
         {
-            var state = new BoardState(Dictionary) { Log = TextWriter.Null };
-            var server = new ModbusServer(state, 1);
-            server.Start(0);
+            var sim = new StandIn(false);
+            var state = sim.State;
             state.Holding[2] = 3456;
             string backup = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
-            FormWMon form = null;
             try
             {
-                string cwd = Environment.CurrentDirectory;
-                Environment.CurrentDirectory = Path.GetDirectoryName(Path.GetDirectoryName(ModbusProtocolTests.BoardDir));
-                try { form = new FormWMon(); }
-                finally { Environment.CurrentDirectory = cwd; }
-                ((ToolStripComboBox)Field(form, "toolStripComboBoxBoard")).SelectedIndex = 0;
-                ((TcpIpInfo)Field(form, "tcp")).port = (ushort)server.Port;
-                form.GetType().GetMethod("Connect", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(bool) }, null).Invoke(form, new object[] { true });
-                Board board = ((BoardWrapper)Field(form, "bw")).Board;
-                Assert.True(WaitFor(() => board.Protocol.Opened));
+                var form = sim.Connect();
+                Board board = sim.FormBoard;
+                Assert.True(Wait(() => board.Protocol.Opened));
 
                 // The user answers the save dialog with the backup's path.
                 var timer = new Timer { Interval = 200, Enabled = true };
                 timer.Tick += (s, e) => AnswerFileDialog(backup);
-                form.GetType().GetMethod("uploadToolStripMenuItem_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
+                Call(form, "uploadToolStripMenuItem_Click", null, EventArgs.Empty);
                 timer.Dispose();
                 state.Holding[2] = 1000;
                 state.Holding[1] = 1;
@@ -79,20 +61,9 @@ namespace WMonNet.Tests
             }
             finally
             {
-                if (form != null)
-                {
-                    form.Stop();
-                    ((BoardWrapper)Field(form, "bw")).Board.Protocol?.Close();
-                    form.Dispose();
-                }
-                server.Stop();
+                sim.Dispose();
                 File.Delete(backup);
             }
-        }
-
-        static object Field(object o, string name)
-        {
-            return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
         }
 
         // Mono's file dialog is a form of its own: the editable box takes the file name, Save accepts it.
@@ -108,13 +79,6 @@ namespace WMonNet.Tests
         static IEnumerable<Control> All(Control c)
         {
             return c.Controls.Cast<Control>().SelectMany(i => new[] { i }.Concat(All(i)));
-        }
-
-        static bool WaitFor(Func<bool> done)
-        {
-            for (int i = 0; i < 250 && !done(); i++)
-                System.Threading.Thread.Sleep(20);
-            return done();
         }
     }
 }

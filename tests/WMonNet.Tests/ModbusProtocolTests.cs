@@ -1,10 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.IO.Ports;
 using System.Linq;
-using System.Threading;
-using BoardSim;
 using PcProtLibrary;
 using Xunit;
 
@@ -13,30 +9,10 @@ namespace WMonNet.Tests
     // ModbusProtocol over Modbus TCP against the board stand-in (stubs/BoardSim) on 127.0.0.1.
     public class ModbusProtocolTests : IDisposable
     {
-        internal static readonly string BoardDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory,
-            "../../../../../004_WMonNet/Boards/SFD2066-MOT"));
-        readonly BoardState state = new BoardState(Path.Combine(BoardDir, "dictionary.xml")) { Log = TextWriter.Null };
-        readonly ModbusServer server;
-        readonly ModbusProtocol protocol = new ModbusProtocol();
-        readonly List<GesVar> dict = new List<GesVar>();
-        readonly Board board = new Board();
+        readonly StandIn sim = new StandIn();
+        IProtocol protocol => sim.Board.Protocol;
 
-        public ModbusProtocolTests()
-        {
-            server = new ModbusServer(state, 1);
-            server.Start(0);
-            // The TCP connect runs in the background.
-            protocol.Connect("127.0.0.1", server.Port, Parity.None, true);
-            for (int i = 0; i < 100 && !protocol.Opened; i++)
-                Thread.Sleep(20);
-            board.LoadXmlDataDict(Path.Combine(BoardDir, "dictionary.xml"), dict);
-        }
-
-        public void Dispose()
-        {
-            protocol.Close();
-            server.Stop();
-        }
+        public void Dispose() => sim.Dispose();
 
         [Fact]
         public void ConnectsAndReadsTheBoardInfo()
@@ -51,20 +27,20 @@ namespace WMonNet.Tests
         [Fact]
         public void ReadsEveryParameterAndVariableWithTheTrailing32BitOnes()
         {
-            Assert.True(protocol.Read(1, dict));
+            Assert.True(protocol.Read(1, sim.Dict));
             // Hours run (48) is a 32-bit parameter, Power (30) the last variable and 32-bit: the
             // block loops used to skip it.
-            Assert.Equal(1234, dict.Single(v => v.IsParameter && v.idVar == 48).value);
-            Assert.Equal(2047, dict.Single(v => v.IsParameter && v.idVar == 70).value);
-            Assert.Equal(1450, dict.Single(v => !v.IsParameter && v.idVar == 30).value);
-            Assert.Equal(-12, dict.Single(v => !v.IsParameter && v.idVar == 5).value);
+            Assert.Equal(1234, sim.Dict.Single(v => v.IsParameter && v.idVar == 48).value);
+            Assert.Equal(2047, sim.Dict.Single(v => v.IsParameter && v.idVar == 70).value);
+            Assert.Equal(1450, sim.Dict.Single(v => !v.IsParameter && v.idVar == 30).value);
+            Assert.Equal(-12, sim.Dict.Single(v => !v.IsParameter && v.idVar == 5).value);
         }
 
         [Fact]
         public void WritesA16And32BitParameter()
         {
-            GesVar maxSpeed = dict.Single(v => v.IsParameter && v.idVar == 2);
-            GesVar hours = dict.Single(v => v.IsParameter && v.idVar == 48);
+            GesVar maxSpeed = sim.Dict.Single(v => v.IsParameter && v.idVar == 2);
+            GesVar hours = sim.Dict.Single(v => v.IsParameter && v.idVar == 48);
             maxSpeed.setValue(3500);
             hours.setValue(70000);
             Assert.True(protocol.Write(1, new[] { maxSpeed, hours }));
@@ -78,9 +54,9 @@ namespace WMonNet.Tests
         [Fact]
         public void ReadsARecordFile()
         {
-            GesFile file = board.FileList.Single(f => f.Type == "Record");
+            GesFile file = sim.Board.FileList.Single(f => f.Type == "Record");
             using (Stream s = protocol.Read(1, file.FileName, file.Add, -1))
-                Assert.Equal(File.ReadAllBytes(Path.Combine(BoardDir, "files", file.FileName)), ((MemoryStream)s).ToArray());
+                Assert.Equal(File.ReadAllBytes(Path.Combine(StandIn.BoardDir, "files", file.FileName)), ((MemoryStream)s).ToArray());
         }
     }
 }

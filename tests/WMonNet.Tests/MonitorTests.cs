@@ -2,17 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.IO.Ports;
 using System.Linq;
-using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
-using BoardSim;
 using BrightIdeasSoftware;
 using PcProtLibrary;
 using WeifenLuo.WinFormsUI.Docking;
 using WMonNet.Controller;
 using Xunit;
+using static WMonNet.Tests.StandIn;
 
 namespace WMonNet.Tests
 {
@@ -20,56 +17,11 @@ namespace WMonNet.Tests
     // board stand-in over Modbus TCP.
     public class MonitorTests : IDisposable
     {
-        readonly BoardState state = new BoardState(Path.Combine(ModbusProtocolTests.BoardDir, "dictionary.xml")) { Log = TextWriter.Null };
-        readonly ModbusServer server;
-        readonly Board board = new Board();
-        FormWMon form;
+        readonly StandIn sim = new StandIn();
+        BoardSim.BoardState state => sim.State;
+        Board board => sim.Board;
 
-        public MonitorTests()
-        {
-            server = new ModbusServer(state, 1);
-            server.Start(0);
-            board.Protocol = new ModbusProtocol();
-            board.Protocol.Connect("127.0.0.1", server.Port, Parity.None, true);
-            for (int i = 0; i < 100 && !board.Protocol.Opened; i++)
-                Thread.Sleep(20);
-            var dict = new List<GesVar>();
-            board.LoadXmlDataDict(Path.Combine(ModbusProtocolTests.BoardDir, "dictionary.xml"), dict);
-            board.fillFromDictionary(dict, true, true);
-        }
-
-        public void Dispose()
-        {
-            if (form != null)
-            {
-                form.Stop();
-                ((BoardWrapper)Field(form, "bw")).Board.Protocol?.Close();
-                form.Dispose();
-            }
-            board.Protocol.Close();
-            server.Stop();
-        }
-
-        static object Field(object o, string name, Type type = null)
-        {
-            return (type ?? o.GetType()).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-        }
-
-        static object Call(object o, string name, params object[] args)
-        {
-            return o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance, null,
-                args.Select(a => a == null ? typeof(object) : a.GetType()).ToArray(), null).Invoke(o, args);
-        }
-
-        static bool Wait(Func<bool> done)
-        {
-            for (int i = 0; i < 250 && !done(); i++)
-            {
-                Application.DoEvents();
-                Thread.Sleep(20);
-            }
-            return done();
-        }
+        public void Dispose() => sim.Dispose();
 
         [Fact]
         public void IoWindowsArePolledByIdAndWriteAToggleAndAnAnalogOutput()
@@ -136,7 +88,7 @@ namespace WMonNet.Tests
         [Fact]
         public void OscilloscopeHandlersWaitForARecordThenDrawItAndItsSpectrum()
         {
-            Connect();
+            var form = sim.Connect();
             var osc = (FormOscilloscope)Field(form, "formOscilloscope");
             osc.Show((DockPanel)Field(form, "dockPanel1"));
             Call(osc, "checkBoxFFT_CheckedChanged", null, EventArgs.Empty);
@@ -152,23 +104,10 @@ namespace WMonNet.Tests
             dft.Dispose();
         }
 
-        // The main window on the sample board, connected by TCP to the stand-in.
-        FormWMon Connect()
-        {
-            string cwd = Environment.CurrentDirectory;
-            Environment.CurrentDirectory = Path.GetDirectoryName(Path.GetDirectoryName(ModbusProtocolTests.BoardDir));
-            try { form = new FormWMon(); }
-            finally { Environment.CurrentDirectory = cwd; }
-            ((ToolStripComboBox)Field(form, "toolStripComboBoxBoard")).SelectedIndex = 0;
-            ((TcpIpInfo)Field(form, "tcp")).port = (ushort)server.Port;
-            Call(form, "Connect", true);
-            return form;
-        }
-
         [Fact]
         public void IoMenuShowsAfterInitAndTheRecordIsClosedOnDisconnect()
         {
-            Connect();
+            var form = sim.Connect();
             object recorder = null;
             Assert.True(Wait(() => ((ToolStripMenuItem)Field(form, "iOToolStripMenuItem")).Available));
             Assert.True(Wait(() => (recorder = Field(form, "recorder")) != null && Field(recorder, "writer") != null));
@@ -186,7 +125,7 @@ namespace WMonNet.Tests
         [Fact]
         public void LayoutSaveAndRestoreKeepTheOscilloscopeOnce()
         {
-            Connect();
+            var form = sim.Connect();
             var panel = (DockPanel)Field(form, "dockPanel1");
             var osc = (FormOscilloscope)Field(form, "formOscilloscope");
             var tboard = (TBoard)((ToolStripComboBox)Field(form, "toolStripComboBoxBoard")).SelectedItem;
@@ -205,7 +144,7 @@ namespace WMonNet.Tests
         [Fact]
         public void BoardTextsAreTranslatedFromThePoCatalogues()
         {
-            var tboard = new TBoard(Path.Combine(ModbusProtocolTests.BoardDir, "dictionary.xml"), null) { boardPath = ModbusProtocolTests.BoardDir };
+            var tboard = new TBoard(Path.Combine(BoardDir, "dictionary.xml"), null) { boardPath = BoardDir };
             var it = new CultureInfo("it-IT");
 
             Assert.Equal("Giri minimi", Gettext.MachineStrings.T(tboard, it, "Min speed"));

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Ports;
 using System.Linq;
-using System.Text;
 using System.Threading;
 using BoardSim;
 using PcProtLibrary;
@@ -15,7 +14,7 @@ namespace WMonNet.Tests
     // addresses (PC 0, board 1).
     public class PcProtocolTests : IDisposable
     {
-        readonly BoardState state = new BoardState(Path.Combine(ModbusProtocolTests.BoardDir, "dictionary.xml")) { Log = TextWriter.Null };
+        readonly BoardState state = StandIn.NewState();
         readonly PcProtServer server;
         readonly PcProtocol protocol = new PcProtocol(256, 2, 3, 0x10, 500, 0, true) { destAdd = 1 };
         Info info;

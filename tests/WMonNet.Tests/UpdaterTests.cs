@@ -45,8 +45,7 @@ namespace WMonNet.Tests
         // The board stand-in (unit 1) on the other end of the pair.
         SerialBoard StartBoard()
         {
-            var state = new BoardState(Path.Combine(ModbusProtocolTests.BoardDir, "dictionary.xml")) { Log = TextWriter.Null };
-            var board = new SerialBoard(new ModbusServer(state, 1), new Mod8Loader(1) { Log = TextWriter.Null });
+            var board = new SerialBoard(new ModbusServer(StandIn.NewState(), 1), new Mod8Loader(1) { Log = TextWriter.Null });
             board.Start(dir + "/board");
             return board;
         }

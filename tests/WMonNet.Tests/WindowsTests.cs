@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Ports;
 using System.Linq;
-using System.Threading;
-using BoardSim;
 using PcProtLibrary;
 using WMonNet.Controller;
 using Xunit;
@@ -14,35 +11,9 @@ namespace WMonNet.Tests
     // WMonNet's Lua terminal, progress, and unit windows against the board stand-in over Modbus TCP.
     public class WindowsTests : IDisposable
     {
-        readonly BoardState state = new BoardState(Path.Combine(ModbusProtocolTests.BoardDir, "dictionary.xml")) { Log = TextWriter.Null };
-        readonly ModbusServer server;
-        readonly Board board = new Board();
+        readonly StandIn sim = new StandIn();
 
-        public WindowsTests()
-        {
-            server = new ModbusServer(state, 1);
-            server.Start(0);
-            board.Protocol = new ModbusProtocol();
-            board.Protocol.Connect("127.0.0.1", server.Port, Parity.None, true);
-            for (int i = 0; i < 100 && !board.Protocol.Opened; i++)
-                Thread.Sleep(20);
-            var dict = new List<GesVar>();
-            board.LoadXmlDataDict(Path.Combine(ModbusProtocolTests.BoardDir, "dictionary.xml"), dict);
-            board.fillFromDictionary(dict, true, true);
-        }
-
-        public void Dispose()
-        {
-            board.Protocol.Close();
-            server.Stop();
-        }
-
-        static bool WaitFor(Func<bool> done)
-        {
-            for (int i = 0; i < 250 && !done(); i++)
-                Thread.Sleep(20);
-            return done();
-        }
+        public void Dispose() => sim.Dispose();
 
         [Fact]
         public void LuaScriptReadsAParameterAndWritesAnother()
@@ -50,12 +21,12 @@ namespace WMonNet.Tests
             string script = Path.GetTempFileName();
             File.WriteAllText(script, "delay(10)\nlog('start')\nMax_speed = Min_speed.Value + 1000\n");
             var terminal = new FormTerminal { formLog = new FormLog() };
-            terminal.Board = board;
+            terminal.Board = sim.Board;
             terminal.LoadScript(script);
 
             terminal.RunCode();
 
-            Assert.True(WaitFor(() => state.Holding[2] == 1500));
+            Assert.True(StandIn.Wait(() => sim.State.Holding[2] == 1500));
         }
 
         [Fact]
@@ -63,9 +34,9 @@ namespace WMonNet.Tests
         {
             using (var bar = new FormProgressBar())
             {
-                Stream file = bar.ReadFile(null, board, board.FileList.Single(f => f.FileName == "readme.txt"));
+                Stream file = bar.ReadFile(null, sim.Board, sim.Board.FileList.Single(f => f.FileName == "readme.txt"));
 
-                string expected = File.ReadAllText(Path.Combine(ModbusProtocolTests.BoardDir, "files/readme.txt"));
+                string expected = File.ReadAllText(Path.Combine(StandIn.BoardDir, "files/readme.txt"));
                 Assert.Equal(expected, new StreamReader(file).ReadToEnd().TrimEnd('\0'));
             }
         }
@@ -93,15 +64,15 @@ namespace WMonNet.Tests
             var plugins = new List<Plugin> { new Plugin { Events = new ReversingPlugin() } };
 
             using (var bar = new FormProgressBar())
-                bar.DownloadParameter(null, null, board, backup, plugins);
+                bar.DownloadParameter(null, null, sim.Board, backup, plugins);
 
-            Assert.Equal(new ushort[] { 500, 3500, 6 }, new[] { state.Holding[1], state.Holding[2], state.Holding[5] });
+            Assert.Equal(new ushort[] { 500, 3500, 6 }, new[] { sim.State.Holding[1], sim.State.Holding[2], sim.State.Holding[5] });
         }
 
         [Fact]
         public void FormUnitsFindsTheUnitWithItsModel()
         {
-            using (var units = new FormUnits(board.Protocol, board.varList.Search(1), null))
+            using (var units = new FormUnits(sim.Board.Protocol, sim.Board.varList.Search(1), null))
             {
                 var row = units.ReadUnit(1);
 

@@ -11,11 +11,10 @@ using PcProtLibrary;
 
 namespace BoardSim
 {
-    public class ModbusServer
+    public class ModbusServer : TcpServer
     {
         readonly BoardState b;
         public byte Unit;
-        TcpListener listener;
 
         public ModbusServer(BoardState board, byte unit)
         {
@@ -23,34 +22,7 @@ namespace BoardSim
             Unit = unit;
         }
 
-        /// <summary>Port 0 picks a free one; Port tells which.</summary>
-        public int Start(int port)
-        {
-            listener = new TcpListener(IPAddress.Loopback, port);
-            listener.Start();
-            new Thread(() =>
-            {
-                try
-                {
-                    while (true)
-                    {
-                        TcpClient c = listener.AcceptTcpClient();
-                        new Thread(() => Serve(c)) { IsBackground = true }.Start();
-                    }
-                }
-                catch (Exception) { }
-            }) { IsBackground = true }.Start();
-            return Port;
-        }
-
-        public int Port { get { return ((IPEndPoint)listener.LocalEndpoint).Port; } }
-
-        public void Stop()
-        {
-            listener.Stop();
-        }
-
-        void Serve(TcpClient c)
+        protected override void Serve(TcpClient c)
         {
             using (c)
             using (NetworkStream s = c.GetStream())

@@ -12,7 +12,7 @@ using PcProtLibrary;
 
 namespace BoardSim
 {
-    public class PcProtServer
+    public class PcProtServer : TcpServer
     {
         const byte READ_PAR = 112, WRITE_PAR = 113, READ_VAR = 114, WRITE_VAR = 115, READ_DI = 116, READ_AI = 117,
             READ_DOUT = 118, WRITE_DOUT = 119, GET_INFO = 125, MONITOR_ON = 128, MONITOR_OFF = 129, SAVE = 130,
@@ -24,7 +24,6 @@ namespace BoardSim
         readonly BoardState b;
         readonly byte stx, etx, esc, add;
         readonly bool withAdd;
-        TcpListener listener;
 
         GesFile openFile;
         List<byte> fileBuf;
@@ -47,33 +46,7 @@ namespace BoardSim
             this.withAdd = withAdd;
         }
 
-        public int Start(int port)
-        {
-            listener = new TcpListener(IPAddress.Loopback, port);
-            listener.Start();
-            new Thread(() =>
-            {
-                try
-                {
-                    while (true)
-                    {
-                        TcpClient c = listener.AcceptTcpClient();
-                        new Thread(() => Serve(c)) { IsBackground = true }.Start();
-                    }
-                }
-                catch (Exception) { }
-            }) { IsBackground = true }.Start();
-            return Port;
-        }
-
-        public int Port { get { return ((IPEndPoint)listener.LocalEndpoint).Port; } }
-
-        public void Stop()
-        {
-            listener.Stop();
-        }
-
-        void Serve(TcpClient c)
+        protected override void Serve(TcpClient c)
         {
             using (c)
             using (NetworkStream s = c.GetStream())

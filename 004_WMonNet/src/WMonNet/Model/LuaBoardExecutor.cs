@@ -210,11 +210,12 @@ namespace WMonNet.Model
             catch (Exception ex)
             {
                 // Compile errors, script errors and the cancellation exception all end here and
-                // are only written to the console.
+                // are written to the console and to the log window.
                 Console.WriteLine("Exception: {0}", ex.Message);
 
                 var exData = LuaExceptionData.GetData(ex, true);
                 Console.WriteLine("StackTrace: {0}", exData.FormatStackTrace(0, false));
+                Log(String.Format("Exception: {0} {1}", ex.Message, exData.FormatStackTrace(0, false)));
             }
         }
         #endregion
