@@ -30,6 +30,22 @@ namespace WMonNet.Tests
         }
 
         [Fact]
+        public void LuaScriptErrorReachesTheLogWindow()
+        {
+            string script = Path.GetTempFileName();
+            File.WriteAllText(script, "Max_speed = = 1\n");
+            var log = new FormLog();
+            var terminal = new FormTerminal { formLog = log };
+            terminal.Board = sim.Board;
+            terminal.LoadScript(script);
+
+            terminal.RunCode();
+
+            var box = (System.Windows.Forms.TextBox)StandIn.Field(log, "textBox");
+            Assert.True(StandIn.Wait(() => box.Text.Contains("Exception")));
+        }
+
+        [Fact]
         public void ReadFileReturnsTheBoardsFile()
         {
             using (var bar = new FormProgressBar())
