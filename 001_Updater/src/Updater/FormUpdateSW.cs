@@ -19,7 +19,8 @@ namespace Updater
         private void FormUpdateSW_Load(object sender, EventArgs e)
         {
             comboBoxPort.DataSource = COMPortInfo.GetCOMPortsInfo();
-            comboBoxPort.SelectedItem = Serial;
+            if (Serial != null)
+                comboBoxPort.SelectedItem = Serial;
             comboBoxSpeed.Text = Speed.ToString();
             numericUpDownUnit.Value = Address;
         }
