@@ -64,12 +64,13 @@ namespace WMonNet.Tests
         }
 
         // The main window on the sample board (the only one in the Boards folder of the working directory), connected by TCP.
-        internal FormWMon Connect()
+        internal FormWMon Connect(int unit = 1)
         {
             string cwd = Environment.CurrentDirectory;
             Environment.CurrentDirectory = Path.GetDirectoryName(Path.GetDirectoryName(BoardDir));
             try { Form = new FormWMon(); }
             finally { Environment.CurrentDirectory = cwd; }
+            ((ToolStripNumericUpDown)Field(Form, "toolStripUnit")).Value = unit;
             ((ToolStripComboBox)Field(Form, "toolStripComboBoxBoard")).SelectedIndex = 0;
             ((TcpIpInfo)Field(Form, "tcp")).port = (ushort)Server.Port;
             Call(Form, "Connect", true);

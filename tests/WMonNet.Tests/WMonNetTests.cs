@@ -27,6 +27,17 @@ namespace WMonNet.Tests
             Assert.True(Wait(() => sim.FormBoard.varList.Search(3).value == 1234));
         }
 
+        // The first board selection finds the ModbusProtocol that Connect reuses: config.xml's write delay
+        // is in force, and a unit that does not answer shows cleared values, not the dictionary's.
+        [Fact]
+        public void FirstSelectionAndConnectShareTheProtocol()
+        {
+            sim.Connect(2);
+
+            Assert.Equal(20, ((ModbusProtocol)sim.FormBoard.Protocol).WriteParamMsDelay);
+            Assert.True(Wait(() => sim.FormBoard.varList.Search(3).value == 0));
+        }
+
         [Fact]
         public void ParameterEditWritesThroughToTheBoard()
         {

@@ -138,8 +138,11 @@ namespace WMonNet
 
             tcp = new TcpIpInfo();
 
-            //load first board
-            bw = new BoardWrapper(new Board());
+            //load first board, with the ModbusProtocol that Connect reuses, so every board
+            // selection and Connect find it (plug-ins and ClearVars hook on it).
+            ModbusProtocol modbus = new ModbusProtocol();
+            modbus.ConnectionChanged += UpdateConnection;
+            bw = new BoardWrapper(new Board() { Protocol = modbus });
 
             // Device id goes to the board before any Connect so the first read uses the saved
             // unit; the spinner is only set for positive ids so it keeps its designer value of 1
