@@ -45,7 +45,11 @@ namespace WMonNet.Tests
         {
             if (Form != null)
             {
-                Form.Stop();
+                // The poller may wait on the window (the chart's Invoke), so the window keeps pumping.
+                var stop = System.Threading.Tasks.Task.Run(() => Form.Stop());
+                while (!stop.Wait(20))
+                    Application.DoEvents();
+                ((Recorder)Field(Form, "recorder"))?.Close();   // its file is named by the second
                 FormBoard.Protocol?.Close();
                 Form.Dispose();
             }
@@ -66,14 +70,21 @@ namespace WMonNet.Tests
         // The main window on the sample board (the only one in the Boards folder of the working directory), connected by TCP.
         internal FormWMon Connect(int unit = 1)
         {
+            Start(unit);
+            ((TcpIpInfo)Field(Form, "tcp")).port = (ushort)Server.Port;
+            Call(Form, "Connect", true);
+            return Form;
+        }
+
+        // The main window started (as the program does) with the sample board chosen, not connected.
+        internal FormWMon Start(int unit = 1)
+        {
             string cwd = Environment.CurrentDirectory;
             Environment.CurrentDirectory = Path.GetDirectoryName(Path.GetDirectoryName(BoardDir));
             try { Form = new FormWMon(); }
             finally { Environment.CurrentDirectory = cwd; }
             ((ToolStripNumericUpDown)Field(Form, "toolStripUnit")).Value = unit;
             ((ToolStripComboBox)Field(Form, "toolStripComboBoxBoard")).SelectedIndex = 0;
-            ((TcpIpInfo)Field(Form, "tcp")).port = (ushort)Server.Port;
-            Call(Form, "Connect", true);
             return Form;
         }
 

@@ -38,6 +38,38 @@ namespace WMonNet.Tests
             Assert.True(Wait(() => sim.FormBoard.varList.Search(3).value == 0));
         }
 
+        // The TCP link that Connect saved is the Port list's choice at the next start, and Connect reaches
+        // the board through it; Pause trace (isChartTrace false) keeps the polled values off the chart.
+        [Fact]
+        public void SavedTcpLinkAtTheNextStartAndPauseTrace()
+        {
+            var settings = Properties.Settings.Default;
+            settings.ComPortName = "127.0.0.1";
+            settings.BaudRate = sim.Server.Port;
+            settings.DeviceId = 1;
+            settings.idVar1 = 3;
+            settings.isChartTrace = false;
+            try
+            {
+                var form = sim.Start();
+                form.Show();
+                var port = (ToolStripComboBox)Field(form, "cbSerialPort");
+                Assert.Equal("TCP:127.0.0.1:" + sim.Server.Port, port.SelectedItem.ToString());
+
+                Call(form, "toolStripButtonConnect_Click", null, EventArgs.Empty);
+                var chart = ((FormGraph)Field(form, "formGraph")).plot1.Model.Series;
+                Assert.True(Wait(() => sim.FormBoard.Protocol.Statistics?.Total > 20));
+                Assert.Empty(((OxyPlot.Series.LineSeries)chart[0]).Points);
+
+                settings.isChartTrace = true;
+                Assert.True(Wait(() => ((OxyPlot.Series.LineSeries)chart[0]).Points.Any(p => p.Y == 1495)));
+            }
+            finally
+            {
+                settings.Reset();
+            }
+        }
+
         [Fact]
         public void ParameterEditWritesThroughToTheBoard()
         {

@@ -281,6 +281,8 @@ namespace WMonNet
                 }
                 
                 InitGraph(plot1.Model);
+                // The new series get their axes on the next update, which a paused trace never brings.
+                plot1.InvalidatePlot();
             }            
         }
         

@@ -1485,6 +1485,15 @@ namespace WMonNet
             toolStripComboBoxBaud.ComboBox.SelectedItem = Properties.Settings.Default.BaudRate.ToString();
             toolStripComboBoxParity.ComboBox.SelectedIndex = (Int32)Properties.Settings.Default.Parity;
 
+            // A saved IP address is the TCP link that Connect saved (its TCP port in BaudRate), so it
+            // is the list's last entry.
+            if (IsIpAddress(Properties.Settings.Default.ComPortName))
+            {
+                tcp.ip = Properties.Settings.Default.ComPortName;
+                tcp.port = (UInt16)Properties.Settings.Default.BaudRate;
+                tcp.isValid = true;
+            }
+
             BuildListConnectionAvailable();
 
             if (IsIpAddress(Properties.Settings.Default.ComPortName))
@@ -1732,8 +1741,7 @@ namespace WMonNet
                 if (arr[0] == "TCP" && arr.Length == 3)
                 {
                     tcp.ip = arr[1];
-                    // The port is parsed as Int16 and cast, so ports above 32767 throw here.
-                    tcp.port = (UInt16) Int16.Parse(arr[2]);
+                    tcp.port = UInt16.Parse(arr[2]);
                     isTcpIp = true;
                 }
             }
@@ -1983,8 +1991,9 @@ namespace WMonNet
                             recorder.Save(board.Protocol.VarsToUpdate);
 
                             // The chart update is marshalled to the UI thread with Invoke, which
-                            // blocks this thread until the chart has drawn the new sample.
-                            if (formGraph.Visible && (formGraph.varChart != null) && (formGraph.varChart.Count > 0))
+                            // blocks this thread until the chart has drawn the new sample;
+                            // Pause trace (isChartTrace false) adds none.
+                            if (Properties.Settings.Default.isChartTrace && formGraph.Visible && (formGraph.varChart != null) && (formGraph.varChart.Count > 0))
                                 formGraph.Invoke(formGraph.addDataChartDel);
                         }
 
