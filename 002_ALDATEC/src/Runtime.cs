@@ -413,10 +413,8 @@ namespace ALDATEC
             {
                 setRPM.Text = inverter.MaxSpeed.ToString(CultureInfo.InvariantCulture);
             }
-            // The 0.05 is added after clamping, so the written value sits just above the typed
-            // one; with Multiplier 0.1, 1500 becomes 1500.05 so a value on a 0.1 step is not cut
-            // down to the step below if setPrintableValue truncates.
-            sp.setPrintableValue(double.Parse(setRPM.Text, CultureInfo.InvariantCulture) + 0.05);
+            // setPrintableValue rounds to the nearest 0.1 step.
+            sp.setPrintableValue(double.Parse(setRPM.Text, CultureInfo.InvariantCulture));
             board.Protocol.Write(board.DeviceId, sp);
         }
 

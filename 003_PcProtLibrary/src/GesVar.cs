@@ -846,56 +846,58 @@ namespace PcProtLibrary
 
 		public void setPrintableValue(double val)
 		{
+			// The scaled value is rounded to the nearest integer (halves away from zero) before the
+			// cast: 3.3 with Multiplier 0.1 is 33, not the 32 that the quotient 32.99... truncates to.
+			double raw = Math.Round(val / this.Multiplier, MidpointRounding.AwayFromZero);
 			switch (_type)
 			{
 				case (TVarDef.TYPE_CHAR):
-					// Casts truncate toward zero; out-of-range values are not checked before the
-					// cast.
-					if (_lvalue != (byte)(val / this.Multiplier) || !_isInitialized)
+					// Out-of-range values are not checked before the cast.
+					if (_lvalue != (byte)raw || !_isInitialized)
 					{
-						_lvalue = (byte)(val / this.Multiplier);
+						_lvalue = (byte)raw;
 						OnPropertyChanged();
 					}
 					break;
 				case (TVarDef.TYPE_UCHAR):
-					if (_lvalue != (byte)(val / this.Multiplier) || !_isInitialized)
+					if (_lvalue != (byte)raw || !_isInitialized)
 					{
-						_lvalue = (byte)(val / this.Multiplier);
+						_lvalue = (byte)raw;
 						OnPropertyChanged();
 					}
 					break;
 				case (TVarDef.TYPE_SHORT):
-					if (_lvalue != (Int16)(val / this.Multiplier) || !_isInitialized)
+					if (_lvalue != (Int16)raw || !_isInitialized)
 					{
-						_lvalue = (Int16)(val / this.Multiplier);
+						_lvalue = (Int16)raw;
 						OnPropertyChanged();
 					}
 					break;
 				case (TVarDef.TYPE_USHORT):
-					if (_lvalue != (UInt16)(val / this.Multiplier) || !_isInitialized)
+					if (_lvalue != (UInt16)raw || !_isInitialized)
 					{
-						_lvalue = (UInt16)(val / this.Multiplier);
+						_lvalue = (UInt16)raw;
 						OnPropertyChanged();
 					}
 					break;
 				case (TVarDef.TYPE_LONG):
-					if (_lvalue != (Int64)(val / this.Multiplier) || !_isInitialized)
+					if (_lvalue != (Int64)raw || !_isInitialized)
 					{
-						_lvalue = (Int64)(val / this.Multiplier);
+						_lvalue = (Int64)raw;
 						OnPropertyChanged();
 					}
 					break;
 				case (TVarDef.TYPE_ULONG):
-					if (_lvalue != (Int64)(val / this.Multiplier) || !_isInitialized)
+					if (_lvalue != (Int64)raw || !_isInitialized)
 					{
-						_lvalue = (Int64)(val / this.Multiplier);
+						_lvalue = (Int64)raw;
 						OnPropertyChanged();
 					}
 					break;
 				default:
-					if (_lvalue != (Int64)(val / this.Multiplier) || !_isInitialized)
+					if (_lvalue != (Int64)raw || !_isInitialized)
 					{
-						_lvalue = (Int64)(val / this.Multiplier);
+						_lvalue = (Int64)raw;
 						OnPropertyChanged();
 					}
 					break;

@@ -92,6 +92,15 @@ namespace WMonNet.Tests
             Assert.Equal("00FF", u.strValue);
         }
 
+        // A typed value is scaled back to the nearest register step (3.3 / 0.1 is 32.99...).
+        [Fact]
+        public void PrintableValueIsRoundedToTheNearestStep()
+        {
+            GesVar v = new GesVar(1, 0, TVarDef.TYPE_USHORT) { Multiplier = 0.1 };
+            v.setPrintableValue(3.3);
+            Assert.Equal(33, v.value);
+        }
+
         [Fact]
         public void RegisterValuesAreSignedBySizeAndHighWordFirst()
         {

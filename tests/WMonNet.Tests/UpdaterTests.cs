@@ -61,11 +61,17 @@ namespace WMonNet.Tests
             form.Speed = 57600;
             IntPtr handle = form.Handle; // as shown: the progress bar is updated through Invoke
             Assert.Equal("Start application: NO_ERROR", (string)form.SendFile(dir + "/fw.s19"));
-            form.Dispose();
-            board.Stop();
             Assert.Equal("fw.s19", board.Loader.FileName);
             Assert.Equal(Firmware, board.Loader.Lines);
             Assert.True(board.Loader.AppRunning);
+
+            // An empty file: 0 of 0 lines is 0 %, and the send goes on to the start.
+            File.WriteAllText(dir + "/empty.s19", "");
+            Assert.Equal("Start application: NO_ERROR", (string)form.SendFile(dir + "/empty.s19"));
+            form.Dispose();
+            board.Stop();
+            Assert.Equal("empty.s19", board.Loader.FileName);
+            Assert.Empty(board.Loader.Lines);
         }
 
         [Fact]

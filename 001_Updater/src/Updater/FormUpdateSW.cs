@@ -80,7 +80,8 @@ namespace Updater
 
         private void Mod8_Progress(object sender, ProgressEventArgs e)
         {
-            progressBar1.Invoke((Action)(() => progressBar1.Value = (int)e.Percent));
+            // 0 of 0 lines (an empty file) comes as NaN percent: 0 %.
+            progressBar1.Invoke((Action)(() => progressBar1.Value = float.IsNaN(e.Percent) ? 0 : (int)e.Percent));
         }
     }
 }
