@@ -110,18 +110,18 @@ namespace ALDATEC
             // Forza la "password"
             var passwordParameter = parameters.FirstOrDefault(i => i.idVar == (Int32)IDPars.Password);
 
-            // A newly made password parameter is not in the list, so the Remove below fails and it
-            // is never inserted; only an existing one gets moved to the front.
+            // A password parameter that is not in the list is made here (a 16-bit parameter, as
+            // on the boards) and put in front too; an existing one gets moved to the front.
             if (passwordParameter == null)
-                passwordParameter = new GesVar((Int32)IDPars.Password);
+                passwordParameter = new GesVar((Int32)IDPars.Password, 0, TVarDef.TYPE_USHORT) { IsParameter = true };
 
             var inverter = Inverter.GetInstance(dscBoard, board);
 
             if(inverter != null)
                 passwordParameter.setValue(inverter.Password);
          
-            if(parameters.Remove(passwordParameter))
-                parameters.Insert(index++, passwordParameter);
+            parameters.Remove(passwordParameter);
+            parameters.Insert(index++, passwordParameter);
 
             var test = parameters.FirstOrDefault(i => i.idVar == (Int32)IDPars.DefaultSet);
 
@@ -184,11 +184,10 @@ namespace ALDATEC
             
             if ((Int32)IDPars.MinSpeed == parameter.idVar)
             {
-                // GetInstance returns null only when dscBoard is null, so a write with no board
-                // description fails here.
+                // GetInstance returns null only when dscBoard is null; then there is no limit.
                 var inverter = Inverter.GetInstance(dscBoard, board);
 
-                var item = inverter.LimitMinSpeed;
+                var item = inverter?.LimitMinSpeed;
 
                 if (item != null)
                     if (item.value > parameter.value)
@@ -199,7 +198,7 @@ namespace ALDATEC
             {
                 var inverter = Inverter.GetInstance(dscBoard, board);
 
-                var item = inverter.LimitMaxSpeed;
+                var item = inverter?.LimitMaxSpeed;
 
                 if (item != null)
                     if (item.value < parameter.value)

@@ -45,7 +45,7 @@ namespace ALDATEC
             {
                 e.Graphics.FillEllipse(brush, rectangle);
             }
-            using (Pen pen = new Pen(new SolidBrush(Color.Black)))
+            using (Pen pen = new Pen(Color.Black))
             {
                 e.Graphics.DrawEllipse(pen, rectangle);
             }

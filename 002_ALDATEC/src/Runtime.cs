@@ -285,7 +285,7 @@ namespace ALDATEC
             // The timer runs from construction, so this check also covers ticks before Init; board
             // is null until then. When it fails every reading shows dashes and the LEDs go off, so
             // stale values are never left on screen.
-            if (board != null && board.initialized && board.Protocol.Opened && Visible)
+            if (board != null && board.initialized && board.Protocol != null && board.Protocol.Opened && Visible)
             {
                 GesVar varD_Current = Find(IDVars.D_Current);
                 GesVar varQ_Current = Find(IDVars.Q_Current);

@@ -344,7 +344,7 @@ namespace ALDATEC
         /// </param>
         private void timer1_Tick(object sender, EventArgs e)
         {
-            if (this.board.initialized && this.board.Protocol.Opened && this.Visible)
+            if (this.board != null && this.board.initialized && this.board.Protocol != null && this.board.Protocol.Opened && this.Visible)
             {
                 // An empty password box resets the cycle. It is filled from the inverter only for
                 // users at or above MinimumUserLevel. Setting Text raises password_TextChanged,
