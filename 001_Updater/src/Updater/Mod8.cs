@@ -341,7 +341,10 @@ namespace Updater
             for (i = 0; i < NUM_CHR_PREAMBLE; i++)
                 tx[i] = CHR_PREAMBLE;
 
-            // The length counts the text plus the terminating zero byte.
+            // The length counts the text plus the terminating zero byte; it must stay below the
+            // frame-type bit.
+            if (data.Length + 1 >= COM_TYPE_MASK)
+                return Mod8.MOD8_ERROR.CC_DATA;
             tx[i++] = (byte)(COM_TYPE_SEND | (data.Length + 1)); // Length
             tx[i++] = (byte)unitID;
             tx[i++] = (byte)subUnitID;
@@ -503,9 +506,10 @@ namespace Updater
                 }
                 finally
                 {
-                    // Close file 
-                    if ((err = SendCmdFileClose(fd, unitID, subUnitID, size)) != MOD8_ERROR.NO_ERROR)
-                        throw new Exception(string.Format("Error closing remote file {0}: {1}\n", fname_remote, StrError(err)));
+                    // Close file; a chunk error already thrown is kept as the cause.
+                    MOD8_ERROR errClose = SendCmdFileClose(fd, unitID, subUnitID, size);
+                    if (errClose != MOD8_ERROR.NO_ERROR && err == MOD8_ERROR.NO_ERROR)
+                        throw new Exception(string.Format("Error closing remote file {0}: {1}\n", fname_remote, StrError(errClose)));
                 
                 }
             }
