@@ -46,8 +46,16 @@ namespace WMonNet.Tests
                 Board board = sim.FormBoard;
                 Assert.True(Wait(() => board.Protocol.Opened));
 
-                // The user answers the save dialog with the backup's path.
+                // A backup to a folder where no file can be made is reported as failed.
+                string shown = null;
                 var timer = new Timer { Interval = 200, Enabled = true };
+                timer.Tick += (s, e) => { shown = CloseMessageBox() ?? shown; if (shown == null) AnswerFileDialog("/proc/" + Guid.NewGuid() + ".xml"); };
+                Call(form, "uploadToolStripMenuItem_Click", null, EventArgs.Empty);
+                timer.Dispose();
+                Assert.Equal("Error", shown);
+
+                // The user answers the save dialog with the backup's path.
+                timer = new Timer { Interval = 200, Enabled = true };
                 timer.Tick += (s, e) => AnswerFileDialog(backup);
                 Call(form, "uploadToolStripMenuItem_Click", null, EventArgs.Empty);
                 timer.Dispose();
@@ -64,6 +72,30 @@ namespace WMonNet.Tests
                 sim.Dispose();
                 File.Delete(backup);
             }
+        }
+
+        // Tools > Show log > a Binary file, on a board profile without plug-ins, ends without an error.
+        [Fact]
+        public void BinaryFileWithoutPlugins()
+        {
+            using (var sim = new StandIn(false))
+            {
+                var form = sim.Connect();
+                Assert.True(Wait(() => sim.FormBoard.Protocol.Opened));
+                ((TBoard)((ToolStripComboBox)Field(form, "toolStripComboBoxBoard")).SelectedItem).Plugins = null;
+
+                Call(form, "ReadFileToolStripMenuItem_Click", new ToolStripMenuItem("Event log"), EventArgs.Empty);
+            }
+        }
+
+        // Mono's message box is a form of its own: its title is returned, OK closes it.
+        static string CloseMessageBox()
+        {
+            Form box = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.GetType().Name == "MessageBoxForm");
+            if (box == null)
+                return null;
+            box.DialogResult = DialogResult.OK;
+            return box.Text;
         }
 
         // Mono's file dialog is a form of its own: the editable box takes the file name, Save accepts it.

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using PcProtLibrary;
@@ -83,6 +84,46 @@ namespace WMonNet.Tests
 
             Assert.Equal(3500, sim.State.Holding[2]);
             Assert.Equal(3500, ((GesVar)maxSpeed).value);
+        }
+
+        // A native library next to the plug-in is skipped; the plug-in still loads.
+        [Fact]
+        public void PluginFolderWithANativeLibrary()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ALDATEC.dll"), Path.Combine(dir, "ALDATEC.dll"));
+                File.WriteAllBytes(Path.Combine(dir, "native.dll"), new byte[] { 0x4D, 0x5A, 0x90, 0, 3, 0, 0, 0 });
+
+                var plugins = PluginsLoader.Load(dir);
+
+                Assert.Single(plugins);
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        // The default layout (no saved one) of a board with digital outputs but no digital inputs.
+        [Fact]
+        public void DefaultLayoutWithOutputsButNoInputs()
+        {
+            var form = sim.Start();
+            sim.FormBoard.DOList.Add(new GesIO(1, true));
+            var noLayout = new TBoard(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "dictionary.xml"), null);
+            try
+            {
+                form.Restore(noLayout);
+
+                Assert.NotNull(((FormDO)Field(form, "formDO")).DockPanel);
+            }
+            finally
+            {
+                Directory.Delete(Path.GetDirectoryName(PathUtils.Configuration("forms.xml", noLayout)));
+            }
         }
 
         [Fact]

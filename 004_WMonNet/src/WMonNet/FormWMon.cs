@@ -658,13 +658,14 @@ namespace WMonNet
                         {
                             // Each plugin with a formatter gets the same stream, and every
                             // non-null result is appended to the log.
-                            foreach (var plugin in DscBoard.Plugins)
-                                if (plugin.FileFormatter != null)
-                                {
-                                    var sb = plugin.FileFormatter.FormatFile(str);
-                                    if (sb != null)
-                                        formLog.AddLine(sb.ToString());
-                                }
+                            if (DscBoard.Plugins != null)
+                                foreach (var plugin in DscBoard.Plugins)
+                                    if (plugin.FileFormatter != null)
+                                    {
+                                        var sb = plugin.FileFormatter.FormatFile(str);
+                                        if (sb != null)
+                                            formLog.AddLine(sb.ToString());
+                                    }
                             formLog.Show();
                             return;
                         }
@@ -904,7 +905,7 @@ namespace WMonNet
         /// <summary>
         /// Merges values from Var into the XML file. An id missing from dict gets a new entry at
         /// the end of the var or par table; a known one has its value updated when updateValue is
-        /// set. On any error the file is left unsaved.
+        /// set. On any error the file is left unsaved and the user is told.
         /// </summary>
         private void updateXmlFrom(String dictFileName, IList<GesVar> Var, IList<GesVar> dict, bool updateValue)
         {
@@ -1009,8 +1010,10 @@ namespace WMonNet
 
                     doc.Save(dictFileName);
                 }
-                catch
+                catch (Exception ex)
                 {
+                    MessageBox.Show(this, "Unable to save the descriptor: " + ex.Message, "Error",
+                        MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             }
         }
@@ -1328,8 +1331,11 @@ namespace WMonNet
                 {
                     doc.Save(saveParameterFileDialog.FileName);
                 }
-                catch (Exception)
-                { }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(this, "Unable to save the parameter backup: " + ex.Message, "Error",
+                        MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
             }
         }
 
@@ -1587,15 +1593,21 @@ namespace WMonNet
                     formDI.Show(dockPanel1, DockState.DockRight);
 
                 // DO is split below DI's pane, and AO below AI's, so each pair shares one dock
-                // area.
+                // area; without DI or AI the other takes its place.
                 if (formDO != null && !Board.DOList.IsEmpty())
-                    formDO.Show(formDI.Pane, DockAlignment.Bottom, 0.5);
+                    if (formDI.Pane != null)
+                        formDO.Show(formDI.Pane, DockAlignment.Bottom, 0.5);
+                    else
+                        formDO.Show(dockPanel1, DockState.DockRight);
 
                 if (formAI != null && !Board.AIList.IsEmpty())
                     formAI.Show(dockPanel1, DockState.DockRightAutoHide);
 
                 if (formAO != null && !Board.AOList.IsEmpty())
-                    formAO.Show(formAI.Pane, DockAlignment.Bottom, 0.5);
+                    if (formAI.Pane != null)
+                        formAO.Show(formAI.Pane, DockAlignment.Bottom, 0.5);
+                    else
+                        formAO.Show(dockPanel1, DockState.DockRightAutoHide);
 
                 if (formVar != null && !Board.varList.IsEmpty())
                     formVar.Show(dockPanel1, DockState.DockLeftAutoHide);

@@ -139,7 +139,7 @@ namespace WMonNet {
 		}
 
 		private void LoadBoardsByDirectory(string pathConfig) {
-			Exception exception = null;
+			List<Exception> exceptions = new List<Exception>();
 			Boards = new List<TBoard>();
 			// load directory Boards
 			if (!Directory.Exists(pathConfig)) {
@@ -162,13 +162,13 @@ namespace WMonNet {
 					}
 				}
 				catch (Exception e) {
-					// One unreadable folder does not stop the scan; only the last exception is
-					// rethrown after every folder is tried, and the list is then left unsorted.
-					exception = e;
+					// One unreadable folder does not stop the scan; the exceptions of all of them are
+					// rethrown together after every folder is tried, and the list is then left unsorted.
+					exceptions.Add(e);
 				}
 			}
-			if (exception != null) {
-				throw exception;
+			if (exceptions.Count > 0) {
+				throw new AggregateException(exceptions);
 			}
 			// Sorting by folder name gives a stable listing order.
 			Boards = Boards.OrderBy(i => i.name).ToList();

@@ -114,10 +114,10 @@ namespace WMonNet.Controller
 
             foreach (string file in files)
             {
-                var f = AssemblyName.GetAssemblyName(file);
-
                 try
                 {
+                    // A native or non-.NET library throws here and is skipped.
+                    var f = AssemblyName.GetAssemblyName(file);
                     Assembly a = Assembly.Load(f);
                     if (a != null)
                     {
@@ -152,6 +152,8 @@ namespace WMonNet.Controller
                     }
                 }
                 catch (FileLoadException)
+                { }
+                catch (BadImageFormatException)
                 { }
 
             }
