@@ -145,9 +145,10 @@ namespace PcProtLibrary
 			Buff[index++] = this.Etx;
 
 
-			// Stale input is dropped before the send so that a late reply is not taken as the
-			// answer to this frame.
+			// Stale input is dropped, and a late reply already signalled is cleared, before the
+			// send so that it is not taken as the answer to this frame.
 			flush_com_rx();
+			answere.Reset();
 
 			try
 			{
@@ -213,11 +214,12 @@ namespace PcProtLibrary
 			// Any excess bytes stay in the driver and are picked up on the next DataReceived
 			// event.
 			if (n > Buff.Length) n = Buff.Length;
-			comPort.Read(Buff, 0, n);
+			byte[] buffRx = new byte[n];
+			comPort.Read(buffRx, 0, n);
 
 			for (int i = 0; i < n; i++)
 			{
-				if (buildMsgRx(Buff[i], ref msgRx, ref nBRx, ref frameRxOk))
+				if (buildMsgRx(buffRx[i], ref msgRx, ref nBRx, ref frameRxOk))
 				{
 					answere.Set(); // vado all'applicazione
 				}
@@ -236,7 +238,7 @@ namespace PcProtLibrary
 					int n = comPort.BytesToRead;
 					if (n != 0)
 					{
-						comPort.Read(Buff, 0, n);
+						comPort.Read(new byte[n], 0, n);
 					}
 				}
 			}

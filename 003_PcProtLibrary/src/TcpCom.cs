@@ -21,10 +21,9 @@ namespace PcProtLibrary
         static ushort _timeout = 500;
         static ushort _refresh = 10;
         /// <summary>
-        /// _connected is static, so it is shared by every TcpCom instance. Closing any one of them
-        /// marks all of them as disconnected.
+        /// _connected belongs to this instance, so closing one TcpCom leaves the others connected.
         /// </summary>
-        static bool _connected = false;
+        bool _connected = false;
 
         string _portName;
         string tcpipStr;
@@ -154,21 +153,24 @@ namespace PcProtLibrary
 
             try
             {
-                // A single Receive call, bounded by the 500 ms ReceiveTimeout, has to hold the
-                // whole reply. A frame split across segments is not completed, and MsTimeout is
-                // not used.
+                // Receive is called until the reply frame is complete, each call bounded by the
+                // 500 ms ReceiveTimeout, so a frame split across segments is completed. MsTimeout
+                // is not used.
                 int nBuff = tcpSynCl.Receive(Buff);
                 if (nBuff != 0)
 	            {
 		            resetAnswer();
-		            for(int i = 0; i < nBuff; i++)
+		            do
 		            {
-			            if(buildMsgRx(Buff[i],ref msgRx,ref nBRx,ref frameRxOk))
+			            for(int i = 0; i < nBuff; i++)
 			            {
-				            answere.Set(); // Vado all'applicazione
-				            ret = true;
+				            if(buildMsgRx(Buff[i],ref msgRx,ref nBRx,ref frameRxOk))
+				            {
+					            answere.Set(); // Vado all'applicazione
+					            ret = true;
+				            }
 			            }
-		            }
+		            } while (!ret && (nBuff = tcpSynCl.Receive(Buff)) != 0);
 	            }
             }
             catch
@@ -207,9 +209,11 @@ namespace PcProtLibrary
                     _connected = tcpSynCl.Connected;
                 }
                 catch
-                { }
+                {
+                    tcpSynCl.Close();
+                }
             }
-            catch (System.IO.IOException)
+            catch (Exception)
             {
                 _connected = false;
             }
@@ -233,8 +237,8 @@ namespace PcProtLibrary
                     catch
                     {
                     }
-                    tcpSynCl.Close();
                 }
+                tcpSynCl.Close();
 		        tcpSynCl = null;
                 _connected = false;
 	        }

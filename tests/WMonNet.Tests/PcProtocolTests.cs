@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.IO.Ports;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using BoardSim;
 using PcProtLibrary;
@@ -119,6 +123,103 @@ namespace WMonNet.Tests
             Assert.True(protocol.CmdGetTheseConfigIO(read));
             Assert.Equal(new[] { 5, 1, 300 }, new[] { read[0].idFisico, read[0].pnp, read[0].msfiltro });
             Assert.Equal(-1, read[1].idFisico);
+        }
+
+        [Fact]
+        public void AnUnknownHostFailsTheConnect()
+        {
+            Assert.False(new PcProtocol(256, 2, 3, 0x10, 500, 0, true).Connect("board.invalid", server.Port, Parity.None, true));
+        }
+
+        [Fact]
+        public void ClosingOneLinkLeavesAnotherUp()
+        {
+            var second = new PcProtocol(256, 2, 3, 0x10, 500, 0, true) { destAdd = 1 };
+            Assert.True(second.Connect("127.0.0.1", server.Port, Parity.None, true));
+            second.Close();
+            Assert.True(protocol.Opened);
+            Assert.True(protocol.Read(1, out info));
+        }
+
+        [Fact]
+        public void AReplySplitOverSegmentsIsRead()
+        {
+            // A relay to the board that hands each reply on in two pieces, 50 ms apart.
+            var relay = new TcpListener(IPAddress.Loopback, 0);
+            relay.Start();
+            new Thread(() =>
+            {
+                try
+                {
+                    using (TcpClient pc = relay.AcceptTcpClient())
+                    using (TcpClient board = new TcpClient("127.0.0.1", server.Port))
+                    {
+                        NetworkStream p = pc.GetStream(), b = board.GetStream();
+                        byte[] buf = new byte[2048];
+                        int n;
+                        while ((n = p.Read(buf, 0, buf.Length)) > 0)
+                        {
+                            b.Write(buf, 0, n);
+                            n = b.Read(buf, 0, buf.Length);
+                            p.Write(buf, 0, n / 2);
+                            Thread.Sleep(50);
+                            p.Write(buf, n / 2, n - n / 2);
+                        }
+                    }
+                }
+                catch (Exception) { }
+            }) { IsBackground = true }.Start();
+            var split = new PcProtocol(256, 2, 3, 0x10, 500, 0, true) { destAdd = 1 };
+            Assert.True(split.Connect("127.0.0.1", ((IPEndPoint)relay.LocalEndpoint).Port, Parity.None, true));
+            Assert.True(split.Read(1, out info));
+            Assert.Equal("01.02", info.Version);
+            split.Close();
+            relay.Stop();
+        }
+
+        // The serial transport on a socat pty pair, the test playing the board on the other end. SerCom
+        // takes COM names only, so the program's end is a link in the working folder. Mono raises no
+        // DataReceived, so the test hands the input to the port's handler as the event does.
+        [Fact]
+        public void ASerialExchangeIgnoresWhatCameBeforeIt()
+        {
+            string name = "COM-" + Guid.NewGuid().ToString("N");
+            string boardEnd = Path.Combine(Path.GetTempPath(), name);
+            Process socat = Process.Start("socat", $"pty,link={Path.GetFullPath(name)},raw,echo=0 pty,link={boardEnd},raw,echo=0");
+            try
+            {
+                while (!File.Exists(name) || !File.Exists(boardEnd))
+                    Thread.Sleep(50);
+                var com = new SerCom(256, 2, 3, 0x10, 500, 0, true);
+                Assert.True(com.initSerCom(name, 115200, Parity.None) && com.openCom());
+                using (var board = new SerialPort(boardEnd, 115200))
+                {
+                    board.Open();
+                    Func<byte[]> sent = () => { Thread.Sleep(100); byte[] f = new byte[board.BytesToRead]; board.Read(f, 0, f.Length); return f; };
+                    byte[] getInfo = new byte[256];
+                    getInfo[0] = 1;
+                    getInfo[1] = 125;
+                    Assert.False(com.TxMsgWaitAnsw(ref getInfo, 1, 100, false));
+                    byte[] first = sent();
+                    // The answer comes after the timeout, then noise is left on the line.
+                    board.Write(new byte[] { 2, 1, 0, 1, 125, 0xD7, 3 }, 0, 7);
+                    Thread.Sleep(100);
+                    typeof(SerCom).GetMethod("com_rx", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(com, new object[] { null, null });
+                    board.Write(new byte[] { 0x55, 0x55, 0x55 }, 0, 3);
+                    Thread.Sleep(100);
+                    // The next exchange sends the same frame and does not take the late answer as its own.
+                    Assert.False(com.TxMsgWaitAnsw(ref getInfo, 1, 100, false));
+                    Assert.Equal(first, sent());
+                }
+                com.closeCom();
+            }
+            finally
+            {
+                socat.Kill();
+                socat.WaitForExit();
+                File.Delete(name);
+                File.Delete(boardEnd);
+            }
         }
     }
 }
