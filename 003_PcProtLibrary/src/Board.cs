@@ -40,6 +40,9 @@ namespace PcProtLibrary
             get { return _protocol; }
             set
             {
+                // The protocol assigned before no longer clears this board's values.
+                if (_protocol != null)
+                    _protocol.ConnectionChanged -= ClearVars;
                 _protocol = value;
                 if (_protocol != null)
                 {

@@ -74,10 +74,11 @@ namespace PcProtLibrary
                 else
                     return -1;
             }
-            // Works only on a serial link; com is null for a network link and before Connect.
+            // Applies only to a serial link; ignored for a network link and before Connect.
             set
             {
-                com.ReadTimeout = value;
+                if (com != null)
+                    com.ReadTimeout = value;
             }
         }
 
@@ -897,8 +898,8 @@ namespace PcProtLibrary
             if (!outputs.IsEmpty())
             {
                 #region Write
-                // One coil uses the single-coil request; several use one multi-coil request
-                // starting at the lowest id.
+                // One coil uses the single-coil request; several with consecutive ids use one
+                // multi-coil request starting at the lowest id; with gaps each is written alone.
                 if (outputs.Count == 1)
                 {
                     try
@@ -930,11 +931,13 @@ namespace PcProtLibrary
                         return false;
                     }
                 }
+                else if (outputs[outputs.Count - 1].id - outputs[0].id + 1 != outputs.Count)
+                    return outputs.All(o => WriteOutputs(deviceId, new[] { o }));
                 else
                 {
                     int iMin = outputs.Min(i => i.id);
-                    // Values are packed by list position from iMin, so each id is expected to
-                    // follow the one before without gaps.
+                    // Values are packed by list position from iMin; the ids here follow each
+                    // other without gaps.
                     bool[] data = new bool[outputs.Count];
                     for (int i = 0; i < outputs.Count; i++)
                         data[i] = outputs[i].value != 0;
@@ -982,8 +985,8 @@ namespace PcProtLibrary
             if (!outputs.IsEmpty())
             {
                 #region Write
-                // One register uses the single-register request; several are sent as one block
-                // from the lowest id.
+                // One register uses the single-register request; several with consecutive ids are
+                // sent as one block from the lowest id; with gaps each is written alone.
                 if (outputs.Count == 1)
                 {
                     try
@@ -1015,10 +1018,12 @@ namespace PcProtLibrary
                         return false;
                     }
                 }
+                else if (outputs[outputs.Count - 1].id - outputs[0].id + 1 != outputs.Count)
+                    return outputs.All(o => WriteAnalogs(deviceId, new[] { o }));
                 else
                 {
                     int iMin = outputs.Min(i => i.id);
-                    // Consecutive ids are assumed here too; each value is cut to 16 bits.
+                    // The ids here are consecutive too; each value is cut to 16 bits.
                     ushort[] data = new ushort[outputs.Count];
                     for (int i = 0; i < outputs.Count; i++)
                         data[i] = (ushort)outputs[i].value;

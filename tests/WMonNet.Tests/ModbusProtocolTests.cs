@@ -52,6 +52,24 @@ namespace WMonNet.Tests
         }
 
         [Fact]
+        public void WritesAndReadsIOWhoseIdsHaveGaps()
+        {
+            // Coil 2 and register 111 lie in the gaps and are not in the lists.
+            sim.State.DO[2] = true;
+            sim.State.AO[111] = 3;
+            sim.State.AO[112] = 7;
+            Assert.True(protocol.Write(1, new[] { new GesIO(1, true) { value = 1 }, new GesIO(3, true) { value = 0 },
+                new GesIO(110, true, false) { value = 5 }, new GesIO(112, true, false) { value = 9 } }));
+            Assert.Equal(new[] { true, true, false }, new[] { sim.State.DO[1], sim.State.DO[2], sim.State.DO[3] });
+            Assert.Equal(new ushort[] { 5, 3, 9 }, new[] { sim.State.AO[110], sim.State.AO[111], sim.State.AO[112] });
+
+            var io = new[] { new GesIO(1, true), new GesIO(3, true), new GesIO(1, false), new GesIO(3, false),
+                new GesIO(100, false, false), new GesIO(112, true, false) };
+            Assert.True(protocol.Read(1, io));
+            Assert.Equal(new[] { 1, 0, 1, 1, 512, 9 }, io.Select(i => i.value));
+        }
+
+        [Fact]
         public void ReadsARecordFile()
         {
             GesFile file = sim.Board.FileList.Single(f => f.Type == "Record");
