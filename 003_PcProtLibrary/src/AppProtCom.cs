@@ -141,7 +141,7 @@ namespace PcProtLibrary
             msgDataTx[pmsg++] = 0;
 
             msgDataTx[0] = (byte)(pmsg - 1);
-            return TxMsgWaitAnsw(ref msgDataTx, dstAdd, ReadTimeout, true);
+            return TxMsgWaitAnsw(ref msgDataTx, dstAdd, ReadTimeout, true) && msgDataRx[0] == (byte)GS_APP_ESITO.ESITO_OK;
         }
 
         /// <summary>
@@ -250,7 +250,7 @@ namespace PcProtLibrary
 
             int lenRead = lenBlk;
             int currentReadLen;
-            int szPacket = MaxReadBlkSize();
+            int szPacket = Math.Min(lenBlk, MaxReadBlkSize());
 
             while (lenRead > 0)
             {

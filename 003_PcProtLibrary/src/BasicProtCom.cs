@@ -501,9 +501,8 @@ namespace PcProtLibrary
 			bool ret = false;
 			if (TxCmdWriteVar(x, dstAdd))
 			{
-				// Only frame validity is checked here. Unlike reads, the status byte in
-				// msgDataRx[0] is not inspected.
-				if (frameRxOk)
+				// As for reads, the frame must be valid and the status byte in msgDataRx[0] 1.
+				if (frameRxOk && msgDataRx[0] == 1)
 				{
 					ret = true;
 				}
@@ -555,10 +554,10 @@ namespace PcProtLibrary
 					x.ver_prot_l = i < nb ? msgDataRx[i++] : 0;
 					x.additionalBytes = i < nb ? msgDataRx[i++] : 0;
 
-					// The slave buffer size is taken from the reply only when the frame is longer
-					// than 11 bytes; otherwise the current MaxBuffSlave is kept. For example,
+					// The slave buffer size (bytes 12 and 13) is taken from the reply only when the
+					// frame holds them; otherwise the current MaxBuffSlave is kept. For example,
 					// bytes 0x01 0x00 give 256.
-					int maxBuffSlave = (nb > 11) ? ((msgDataRx[i++]) << 8) + (msgDataRx[i++]) : MaxBuffSlave;
+					int maxBuffSlave = (nb > 13) ? ((msgDataRx[i++]) << 8) + (msgDataRx[i++]) : MaxBuffSlave;
 
 
 					// The protocol version is combined into a single number, so version 1.2
@@ -635,7 +634,7 @@ namespace PcProtLibrary
 		//! transmit a request to write a digital output
 		/*!
 		  \param val value to be written
-		  \returns true if transmission is successful
+		  \returns true if the response is correct
 		*/
 		public bool TxCmdWriteDOut(int idGrp, int val, byte dstAdd)
 		{
@@ -653,7 +652,7 @@ namespace PcProtLibrary
 			msgDataTx[4] = (byte)(val >> 8);
 			msgDataTx[5] = (byte)val;
 
-			return TxMsgWaitAnsw(ref msgDataTx, dstAdd, MsToutRxAnsw);
+			return TxMsgWaitAnsw(ref msgDataTx, dstAdd, MsToutRxAnsw) && frameRxOk && msgDataRx[0] == 1;
 		}
 
 		//! transmit a request to save variables permanent

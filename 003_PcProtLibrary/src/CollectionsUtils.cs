@@ -14,8 +14,11 @@ namespace PcProtLibrary
         {
             if (list == null) return true;
             if (list is ICollection) return ((ICollection)list).Count == 0;
-            // This can consume one item from a sequence that is evaluated lazily.
-            return !list.GetEnumerator().MoveNext();
+            // This can consume one item from a sequence that is evaluated lazily; the enumerator
+            // is disposed, so the sequence's cleanup runs.
+            IEnumerator e = list.GetEnumerator();
+            using (e as IDisposable)
+                return !e.MoveNext();
         }
 
         public static bool IsEmpty<T>(this IEnumerable<T> list)

@@ -485,6 +485,7 @@ namespace PcProtLibrary
 				if (loadValue)
 				{
 					_lvalue = myVar._lvalue;
+					_fvalue = myVar._fvalue;
 					// This copies through the strValue property, which formats numeric values, so
 					// a numeric source leaves a formatted string here.
 					_strValue = myVar.strValue;
@@ -555,9 +556,9 @@ namespace PcProtLibrary
 			{
 				try
 				{
-					// Convert.ToInt32 is used, so text outside the Int32 range throws
-					// OverflowException, which is not caught.
-					Int64 iVal = Convert.ToInt32(val);
+					// Convert.ToInt64 covers the unsigned 32-bit range; text outside the Int64
+					// range throws OverflowException, which is not caught.
+					Int64 iVal = Convert.ToInt64(val);
 					if (_lvalue != iVal || !_isInitialized)
 					{
 						_lvalue = iVal;
@@ -846,8 +847,9 @@ namespace PcProtLibrary
 
 		public void setPrintableValue(double val)
 		{
-			// The scaled value is rounded to the nearest integer (halves away from zero) before the
-			// cast: 3.3 with Multiplier 0.1 is 33, not the 32 that the quotient 32.99... truncates to.
+			// For the integer types the scaled value is rounded to the nearest integer (halves away
+			// from zero) before the cast: 3.3 with Multiplier 0.1 is 33, not the 32 that the quotient
+			// 32.99... truncates to. FLOAT keeps the quotient.
 			double raw = Math.Round(val / this.Multiplier, MidpointRounding.AwayFromZero);
 			switch (_type)
 			{
@@ -894,6 +896,13 @@ namespace PcProtLibrary
 						OnPropertyChanged();
 					}
 					break;
+				case (TVarDef.TYPE_FLOAT):
+					if (_fvalue != (float)(val / this.Multiplier) || !_isInitialized)
+					{
+						_fvalue = (float)(val / this.Multiplier);
+						OnPropertyChanged();
+					}
+					break;
 				default:
 					if (_lvalue != (Int64)raw || !_isInitialized)
 					{
@@ -926,8 +935,10 @@ namespace PcProtLibrary
 						return string.Format("{0}", ((Int16)(_lvalue & 0xffff)) * Multiplier);
 					case (TVarDef.TYPE_USHORT):
 						return string.Format("{0}", ((UInt16)(_lvalue & 0xffff)) * Multiplier);
+					case (TVarDef.TYPE_FLOAT):
+						return string.Format("{0}", _fvalue * Multiplier);
 					default:
-						// Wider types return the raw value without Multiplier, unlike the narrow
+						// Wider integer types return the raw value without Multiplier, unlike the
 						// types above.
 						return string.Format("{0}", _lvalue);
 				}

@@ -179,6 +179,7 @@ namespace PcProtLibrary
             // Records whether any parameter was written, so one flash save is issued after the
             // whole list instead of one per variable.
             bool isPRE = false;
+            bool ret = true;
             foreach (var var in vList)
             {
                 if (var.IsParameter)
@@ -186,13 +187,14 @@ namespace PcProtLibrary
                 // The lock is taken per variable, so other callers can interleave between writes
                 // of the same list.
                 lock (Mux)
-                    xCom.TxRxCmdWriteVar(var, destAdd);
+                    if (!xCom.TxRxCmdWriteVar(var, destAdd))
+                        ret = false;
             }
-            // Runs outside the lock and whatever the individual writes returned; the method always
-            // reports true.
+            // Runs outside the lock and whatever the individual writes returned; the result is
+            // false when any write failed.
             if (isPRE && enAutoSavePar)
                 xCom.SavePermanetVar(destAdd);
-            return true;
+            return ret;
         }
 
         public bool CmdReadBoardThisList(IEnumerable<GesVar> vList)
@@ -314,18 +316,22 @@ namespace PcProtLibrary
                 for (int j = 0; j < gesCmd.nPAr; j++)
                 {
                     GesVar vPar = new GesVar(generalCommand.idPar[j], gesCmd.parValue[j], TVarDef.TYPE_LONG);
-                    xCom.TxRxCmdWriteVar(vPar, destAdd);
+                    if (!xCom.TxRxCmdWriteVar(vPar, destAdd))
+                    {
+                        flagOk = false;
+                        break;
+                    }
                 }
 
-                // WRITE the command
+                // WRITE the command, only when every parameter went through
                 GesVar vCmd = new GesVar(generalCommand.idCmd, gesCmd.bitCmd, TVarDef.TYPE_LONG);
-                xCom.TxRxCmdWriteVar(vCmd, destAdd);
+                flagOk = flagOk && xCom.TxRxCmdWriteVar(vCmd, destAdd);
                 // The answer variable starts at 1 so the poll runs at least once; the board is
                 // taken as busy while it reads 1.
                 GesVar vAns = new GesVar(generalCommand.idAnswer, 1L);
                 // No timeout: the loop ends only when the answer changes or a read fails, polling
-                // every 5 ms.
-                while (vAns.value == 1)
+                // every 5 ms. A failed write skips the poll.
+                while (flagOk && vAns.value == 1)
                 {
                     Thread.Sleep(5);
                     if (!xCom.TxRxCmdReadVar(vAns, destAdd))
@@ -334,8 +340,8 @@ namespace PcProtLibrary
                         break;
                     }
                 }
-                // Stores the last answer read even when polling failed, in which case it is still
-                // 1.
+                // Stores the last answer read even when a write or the polling failed, in which
+                // case it is still 1.
                 gesCmd.answer = (int)vAns.value;
             }
             gesCmd.nParAnswer = 0; // not use in this version of the protocol
@@ -384,7 +390,7 @@ namespace PcProtLibrary
         // ISSUE a READ IO command 
         // INPUT 
         //  vList: list to contein the value read
-        public bool CmdReadDInThisList(IList<GesIO> vList)
+        public bool CmdReadDInThisList(IList<GesIO> vList, byte? dstAdd = null)
         {
             lock (Mux)
             {
@@ -394,7 +400,7 @@ namespace PcProtLibrary
                 while (i < len)
                 {
                     int buff = 0;
-                    if (!xCom.TxCmdReadDi(cont, ref buff, destAdd))
+                    if (!xCom.TxCmdReadDi(cont, ref buff, dstAdd ?? destAdd))
                         return false;
                     vList.updateDI(cont++, (Int16)buff);
                     i += 16;
@@ -402,7 +408,7 @@ namespace PcProtLibrary
             }
             return true;
         }
-        public bool CmdReadDOutThisList(IList<GesIO> vList)
+        public bool CmdReadDOutThisList(IList<GesIO> vList, byte? dstAdd = null)
         {
             lock (Mux)
             {
@@ -410,7 +416,7 @@ namespace PcProtLibrary
                 while (i < len)
                 {
                     int buff = 0;
-                    if (!xCom.TxCmdReadDOut(cont, ref buff, destAdd))
+                    if (!xCom.TxCmdReadDOut(cont, ref buff, dstAdd ?? destAdd))
                         return false;
                     // Outputs are updated through updateDI, the same routine used for inputs.
                     vList.updateDI(cont++, (Int16)buff);
@@ -621,10 +627,10 @@ namespace PcProtLibrary
         public bool Read(int deviceId, IEnumerable<GesIO> dio)
         {
             bool ret = true;
-            // deviceId is ignored; the IO is split by direction and read from destAdd.
-            if (!CmdReadDInThisList(dio.Where(i => !i.isOut).ToList()))
+            // The IO is split by direction and read from deviceId.
+            if (!CmdReadDInThisList(dio.Where(i => !i.isOut).ToList(), (byte)deviceId))
                 ret = false;
-            if (!CmdReadDOutThisList(dio.Where(i => i.isOut).ToList()))
+            if (!CmdReadDOutThisList(dio.Where(i => i.isOut).ToList(), (byte)deviceId))
                 ret = false;
             return ret;
         }

@@ -1,6 +1,13 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Ports;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
+using System.Threading;
+using BoardSim;
 using PcProtLibrary;
 using Xunit;
 
@@ -119,6 +126,148 @@ namespace WMonNet.Tests
             GesVar f = new GesVar(3, 0, TVarDef.TYPE_FLOAT);
             f.setValue(new ushort[] { 0x3FC0, 0x0000 }, 0);
             Assert.Equal(1.5f, f.fvalue);
+        }
+
+        [Fact]
+        public void FloatValuesAreCopiedShownAndSet()
+        {
+            GesVar f = new GesVar(3, 0, TVarDef.TYPE_FLOAT);
+            f.setValue(new ushort[] { 0x3FC0, 0x0000 }, 0);
+            Assert.Equal(1.5f, ((GesVar)f.Clone()).fvalue);
+            Assert.Equal(1.5.ToString(), f.getValue());
+            f.setPrintableValue(2.25);
+            Assert.Equal(2.25, f.PrintableValue);
+        }
+
+        [Fact]
+        public void UnsignedLongTakesTextAboveTheSignedRange()
+        {
+            GesVar u = new GesVar(4, 0, TVarDef.TYPE_ULONG);
+            u.setValue("4000000000");
+            Assert.Equal(4000000000L, u.value);
+        }
+
+        // PcProtocol over TCP against the board stand-in (address 1, frames with addresses).
+        static void OnStandIn(Action<PcProtocol, BoardState> test, byte destAdd = 1)
+        {
+            BoardState state = StandIn.NewState();
+            PcProtServer server = new PcProtServer(state, 2, 3, 0x10, 1, true);
+            PcProtocol protocol = new PcProtocol(256, 2, 3, 0x10, 500, 0, true) { destAdd = destAdd };
+            try
+            {
+                Assert.True(protocol.Connect("127.0.0.1", server.Start(0), Parity.None, true));
+                test(protocol, state);
+            }
+            finally
+            {
+                protocol.Close();
+                server.Stop();
+            }
+        }
+
+        // The stand-in refuses a variable it does not have and a parameter block beyond its own
+        // five command parameters (30002..30006).
+        [Fact]
+        public void WritesTheBoardRefusesAreReported()
+        {
+            OnStandIn((protocol, state) =>
+            {
+                GesVar target = new GesVar(2, 1200, TVarDef.TYPE_USHORT);
+                GesVar unknown = new GesVar(9999, 1, TVarDef.TYPE_USHORT);
+                Assert.False(protocol.Write(1, unknown));
+                Assert.False(protocol.Write(1, new[] { target, unknown }));
+                Assert.Equal(1200, state.Input[2]);
+
+                protocol.initGeneralCommand(30000, 6);
+                GesCommand clear = new GesCommand(1, 6);
+                Assert.Equal(-1, protocol.ExecuteCommand(1, clear));
+                Assert.Equal(1, clear.answer);
+            });
+        }
+
+        [Fact]
+        public void AShortFileReadStopsAtTheBytesAskedFor()
+        {
+            OnStandIn((protocol, state) =>
+            {
+                Info info;
+                Assert.True(protocol.Read(1, out info));
+                byte[] data = File.ReadAllBytes(Path.Combine(state.FilesFolder, "data.log"));
+                Assert.True(protocol.CmdFileOpen("data.log", 1, 0, false));
+                byte[] blk = new byte[500];
+                int len = 10;
+                Assert.True(protocol.CmdFileRead(ref blk, ref len));
+                Assert.Equal(10, len);
+                Assert.True(protocol.CmdFileRead(ref blk, ref len));
+                Assert.Equal(data.Skip(10).Take(10), blk.Take(len));
+                Assert.True(protocol.CmdFileClose());
+
+                Assert.Null(protocol.Read(1, "nosuch.bin", 9));
+            });
+        }
+
+        [Fact]
+        public void IoIsReadFromTheDeviceAskedFor()
+        {
+            OnStandIn((protocol, state) =>
+            {
+                List<GesIO> di = Enumerable.Range(1, 4).Select(i => new GesIO(i)).ToList();
+                Assert.True(protocol.Read(1, di));
+                Assert.Equal(new[] { 1, 0, 1, 0 }, di.Select(i => i.value));
+            }, 2);
+        }
+
+        // An older board: it answers each request (frames without addresses) with the next reply.
+        static int OldBoard(params byte[][] replies)
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            new Thread(() =>
+            {
+                using (TcpClient c = listener.AcceptTcpClient())
+                using (NetworkStream s = c.GetStream())
+                    foreach (byte[] data in replies)
+                    {
+                        for (int b = s.ReadByte(); b >= 0 && b != 3; b = s.ReadByte())
+                            if (b == 0x10)
+                                s.ReadByte();
+                        List<byte> body = new List<byte> { (byte)(data.Length + 1), 125 };
+                        body.AddRange(data);
+                        body.Add((byte)body.Aggregate(0xAA, (l, x) => l ^ x));
+                        List<byte> frame = new List<byte> { 2 };
+                        foreach (byte x in body)
+                            frame.AddRange(x == 2 || x == 3 || x == 0x10 ? new byte[] { 0x10, x } : new[] { x });
+                        frame.Add(3);
+                        s.Write(frame.ToArray(), 0, frame.Count);
+                    }
+                listener.Stop();
+            }) { IsBackground = true }.Start();
+            return ((IPEndPoint)listener.LocalEndpoint).Port;
+        }
+
+        // Info of 11 and 12 bytes (the second with the additional-bytes count) carry no buffer
+        // size; a trace record read in between leaves other bytes in the receive buffer.
+        [Fact]
+        public void BoardInfoWithoutBufferSizeKeepsThePacketSize()
+        {
+            byte[] info11 = { 1, 1, 2, 0, 0, 4, 2, 3, 1, 0, 1 };
+            byte[] trace = new byte[21];
+            trace[0] = 1;
+            trace[13] = 0x20;
+            PcProtocol protocol = new PcProtocol(256, 2, 3, 0x10, 500, 0, false) { destAdd = 1 };
+            try
+            {
+                Assert.True(protocol.Connect("127.0.0.1", OldBoard(info11, trace, info11.Concat(new byte[] { 0 }).ToArray()), Parity.None, true));
+                Info first, second;
+                Assert.True(protocol.Read(1, out first));
+                Assert.True(protocol.CmdReadTrace(new List<GesTrace>()));
+                Assert.True(protocol.Read(1, out second));
+                Assert.Equal(first.maxPacketSize, second.maxPacketSize);
+            }
+            finally
+            {
+                protocol.Close();
+            }
         }
     }
 }
