@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using BrightIdeasSoftware;
 using PcProtLibrary;
@@ -86,12 +87,68 @@ namespace WMonNet.Tests
         }
 
         [Fact]
+        public void GraphChartsVariablesAddedLaterWithTheirAxisColours()
+        {
+            var settings = Properties.Settings.Default;
+            int saved = settings.idVar1;
+            try
+            {
+                settings.idVar1 = 10;   // Error 1, a variable with no unit
+                var bw = new BoardWrapper(board);
+                var graph = new FormGraph { Board = bw };
+                var series = graph.plot1.Model.Series;
+                int configured = series.Count;
+                // The first series holds a full history window: two points past the cutoff.
+                var first = (OxyPlot.Series.LineSeries)series[0];
+                first.Points.Add(new OxyPlot.DataPoint(OxyPlot.Axes.DateTimeAxis.ToDouble(DateTime.Now.AddHours(-2)), 0));
+                first.Points.Add(new OxyPlot.DataPoint(OxyPlot.Axes.DateTimeAxis.ToDouble(DateTime.Now.AddHours(-1)), 0));
+                ((GesVar)bw.Vars.search(11)).MeasureUnit = "%";
+                bw.Vars.search(0).Color = System.Drawing.Color.Red;   // Version, id 0: not charted
+
+                graph.AddItem(bw.Vars.search(0));
+                foreach (int id in new[] { 2, 5, 7, 11, 15, 22, 23, 30 })   // eight units, no colour of their own
+                    graph.AddItem(bw.Vars.search(id));
+                bw.Vars.search(2).Color = System.Drawing.Color.Red;
+                graph.Repaint();
+                Assert.True(board.Protocol.RefreshAll(1));
+                graph.addDataChartDel();
+
+                var added = series.Skip(configured).Cast<OxyPlot.Series.LineSeries>().ToList();
+                Assert.Equal(8, added.Count);
+                Assert.Equal(1500.0, added[0].Points.Single().Y);
+                Assert.All(added, s => Assert.Single(s.Points));
+                Assert.All(added, s => Assert.NotEqual(OxyPlot.OxyColors.Automatic, s.Color));
+            }
+            finally
+            {
+                settings.idVar1 = saved;
+                settings.Save();
+            }
+        }
+
+        [Fact]
+        public void VariablesWindowCancelsAnEditBeforeTheBoardHasAProtocol()
+        {
+            var rows = new BoardWrapper(board).Vars;
+            var vars = new FormVar("Variables", true) { Board = new Board() };
+            vars.VarList = rows;
+            var edit = new CellEditEventArgs();
+            typeof(CellEditEventArgs).GetProperty("Column").SetValue(edit, Field(vars, "olvColumnValue", typeof(FormVarParameter)));
+            typeof(CellEditEventArgs).GetProperty("RowObject").SetValue(edit, rows[2]);
+
+            typeof(FormVarParameter).GetMethod("objectListView1_CellEditStarting", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(vars, new object[] { null, edit });
+
+            Assert.True(edit.Cancel);
+        }
+
+        [Fact]
         public void OscilloscopeHandlersWaitForARecordThenDrawItAndItsSpectrum()
         {
             var form = sim.Connect();
             var osc = (FormOscilloscope)Field(form, "formOscilloscope");
             osc.Show((DockPanel)Field(form, "dockPanel1"));
-            Call(osc, "checkBoxFFT_CheckedChanged", null, EventArgs.Empty);
+            ((CheckBox)Field(osc, "checkBoxFFT")).Checked = true;
             Call(osc, "exportAsCSVToolStripMenuItem_Click", null, EventArgs.Empty);
             osc.Header = new List<FormWMon.Header> { new FormWMon.Header { Label = "Speed", UM = "rpm", Size = 16 } };
             osc.Records = Enumerable.Range(0, 8).Select(i => new FormWMon.Record { i % 2 == 0 ? 10 : 20 }).ToList();
@@ -100,7 +157,15 @@ namespace WMonNet.Tests
 
             Assert.Equal(8, ((OxyPlot.Series.LineSeries)osc.plot1.Model.Series[0]).Points.Count);
             var dft = (FormOscilloscope)Field(osc, "formDFT");
-            Assert.Equal(new[] { 15.0, 0, 0, 0 }, ((OxyPlot.Series.LineSeries)dft.plot1.Model.Series[0]).Points.Select(p => Math.Round(p.Y, 3)).Take(4));
+            var spectrum = (OxyPlot.Series.LineSeries)dft.plot1.Model.Series[0];
+            Assert.Equal(new[] { 15.0, 0, 0, 0 }, spectrum.Points.Select(p => Math.Round(p.Y, 3)).Take(4));
+
+            // Live refresh: sixteen records halve the bin width; then a poll with no records.
+            var live = Enumerable.Range(0, 16).Select(i => new FormWMon.Record { i % 2 == 0 ? 10 : 20 }).ToList();
+            Call(osc, "backgroundWorker1_ProgressChanged", null, new System.ComponentModel.ProgressChangedEventArgs(0, live));
+            Assert.Equal(15000.0 / 16, spectrum.Points[1].X);
+            Call(osc, "backgroundWorker1_ProgressChanged", null, new System.ComponentModel.ProgressChangedEventArgs(0, new List<FormWMon.Record>()));
+            Assert.Empty(spectrum.Points);
             dft.Dispose();
         }
 

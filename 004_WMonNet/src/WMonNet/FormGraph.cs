@@ -160,8 +160,7 @@ namespace WMonNet
         {
             // Vertical axes alternate left and right and stack outward in tiers. For example, the
             // third unit (count 2) goes on the left at tier 1. Only the first axis draws
-            // gridlines, so the grid follows one scale. More than seven units would index past the
-            // colors array.
+            // gridlines, so the grid follows one scale. From the eighth unit on, the colours repeat.
             var axisCount = model.Axes.Where(i => i.IsVertical()).Count();
             var axisVertical = new LinearAxis
             {
@@ -173,12 +172,12 @@ namespace WMonNet
                 Unit = axis,
                 PositionTier = (int)(axisCount / 2),
 
-                TicklineColor = colors[axisCount],
-                TitleColor = colors[axisCount],
-                TextColor = colors[axisCount],
-                AxislineColor = colors[axisCount],
-                ExtraGridlineColor = colors[axisCount],
-                Tag = colors[axisCount]
+                TicklineColor = colors[axisCount % colors.Length],
+                TitleColor = colors[axisCount % colors.Length],
+                TextColor = colors[axisCount % colors.Length],
+                AxislineColor = colors[axisCount % colors.Length],
+                ExtraGridlineColor = colors[axisCount % colors.Length],
+                Tag = colors[axisCount % colors.Length]
             };
             axisVertical.MouseDown += (sender, e) =>
             {
@@ -220,6 +219,9 @@ namespace WMonNet
                 // placed in the protocol refresh list, so it gets polled.
                 addGraphVar(varChart,board.Vars, v.idVar, 0);
                 variable = varChart.FirstOrDefault(i => i.idVar == v.idVar);
+                // An id that addGraphVar skips (0, or not on the board) is not charted.
+                if (variable == null)
+                    return;
                 var axis = model.Axes.FirstOrDefault(i => i.Key == v.MeasureUnit);
                 if (axis == null)
                 {
@@ -231,8 +233,11 @@ namespace WMonNet
                 serie.YAxisKey = v.MeasureUnit;
                 serie.StrokeThickness = 0.5;
                 serie.TrackerFormatString = "{0}\n{1}: {2:HH:mm:ss.fff}\n{3}: {4}";
-                // Assumes the variable already has a colour; Color.Value throws if it is null.
-                serie.Color = OxyColor.FromUInt32((uint)variable.Color.Value.ToArgb());
+                // A variable with no colour of its own takes its axis colour, as in InitGraph.
+                if (!variable.Color.HasValue && model.Axes.FirstOrDefault(i => i.Key == serie.YAxisKey)?.Tag is OxyColor tag)
+                    variable.Color = Color.FromArgb((int)tag.ToUint());
+                if (variable.Color != null)
+                    serie.Color = OxyColor.FromUInt32((uint)variable.Color.Value.ToArgb());
                 model.Series.Add(serie);
             }
         }
@@ -244,7 +249,9 @@ namespace WMonNet
             int index = 0;
             foreach (var variable in varChart)
             {
-                (plot1.Model.Series[index] as LineSeries).Color = OxyColor.FromUInt32((uint)variable.Color.Value.ToArgb());
+                // A variable with no colour keeps OxyPlot's automatic colour, as in InitGraph.
+                if (variable.Color != null)
+                    (plot1.Model.Series[index] as LineSeries).Color = OxyColor.FromUInt32((uint)variable.Color.Value.ToArgb());
                 index++;
             }
             plot1.InvalidatePlot();
@@ -305,10 +312,11 @@ namespace WMonNet
             }
         }
 
-        private void removePoint(int nVar)
+        private void removePoint(int nVar, double dmin)
         {
             for (int i = 0; i < nVar; i++)
-                ((LineSeries)plot1.Model.Series[i]).Points.RemoveAt(0);
+                if (((LineSeries)plot1.Model.Series[i]).Points[0].X < dmin)
+                    ((LineSeries)plot1.Model.Series[i]).Points.RemoveAt(0);
         }
 
         private void addDataVarChart()
@@ -337,12 +345,11 @@ namespace WMonNet
                 serie.Points.Add(new DataPoint(DateTimeAxis.ToDouble(now), value));
             }
             // Trims while the first series' oldest point is older than the cutoff, and each pass
-            // drops one point from every series. This assumes all series gain a point on every
-            // tick and so stay the same length; a series added later by AddItem is shorter and can
-            // run out of points first.
+            // drops the oldest point of every series whose oldest point is older than the cutoff,
+            // so a series added later by AddItem, which is shorter, keeps its newer points.
             while (nVar > 0 && ((LineSeries)plot1.Model.Series[0]).Points[0].X < dmin)
             {
-                this.removePoint(nVar);
+                this.removePoint(nVar, dmin);
             }
 
             // The axis window moves to end at the current time on every sample. Because of this, a

@@ -79,8 +79,8 @@ namespace WMonNet
     }
 
     /// <summary>
-    /// One color per unit axis; InitGraph indexes this by unit group, so a header with more than
-    /// six distinct units runs past the end of the array.
+    /// One color per unit axis; InitGraph indexes this by unit group, and from the seventh
+    /// distinct unit on the colors repeat.
     /// </summary>
     OxyColor[] colors = {
       OxyColor.FromUInt32((uint)Color.Blue.ToArgb()),
@@ -205,12 +205,12 @@ namespace WMonNet
         axis.Minimum = 0;
         axis.Unit = g;
         axis.PositionTier = n / 2;
-        axis.TicklineColor = colors[n];
-        axis.TitleColor = colors[n];
-        axis.TextColor = colors[n];
-        axis.AxislineColor = colors[n];
-        axis.ExtraGridlineColor = colors[n];
-        axis.Tag = colors[n];
+        axis.TicklineColor = colors[n % colors.Length];
+        axis.TitleColor = colors[n % colors.Length];
+        axis.TextColor = colors[n % colors.Length];
+        axis.AxislineColor = colors[n % colors.Length];
+        axis.ExtraGridlineColor = colors[n % colors.Length];
+        axis.Tag = colors[n % colors.Length];
         // Removing before adding keeps a single handler on each axis.
         axis.MouseDown -= new EventHandler<OxyMouseDownEventArgs>(ResizeAxis);
         axis.MouseDown += new EventHandler<OxyMouseDownEventArgs>(ResizeAxis);
@@ -302,6 +302,13 @@ namespace WMonNet
 
     private void checkBoxFFT_CheckedChanged(object sender, EventArgs e)
     {
+      // Unticking hides the spectrum window.
+      if (!checkBoxFFT.Checked)
+      {
+        if (formDFT != null)
+          formDFT.Hide();
+        return;
+      }
       // Nothing to transform before a record is loaded.
       if (records == null || records.Count == 0)
         return;
@@ -330,8 +337,8 @@ namespace WMonNet
       {
         dftRecords.Add(new FormWMon.Record());
       }
-      // Reads records[0], so an empty record list throws here.
-      for (int j = 0; j < records[0].Count; j++)
+      // An empty record list gives an empty spectrum.
+      for (int j = 0; records.Count > 0 && j < records[0].Count; j++)
       {
         // Only the real part is filled; the imaginary part keeps its default of 0.
         Complex[] complex = new Complex[records.Count];
@@ -512,7 +519,11 @@ namespace WMonNet
       Records = (IList<FormWMon.Record>)e.UserState;
       plot1.InvalidatePlot();
       if (formDFT != null)
+      {
+        // The bin width follows the number of records, as when the spectrum was opened.
+        formDFT.Period = (double)Frequency / (double)records.Count;
         formDFT.Records = BuildDFT(records);
+      }
     }
   }
 }

@@ -413,8 +413,8 @@ namespace WMonNet
             }
             else
             {
-                // Editing is refused while the protocol is closed or the value is read-only.
-                if (!board.Protocol.Opened)
+                // Editing is refused while the protocol is missing or closed or the value is read-only.
+                if (board.Protocol == null || !board.Protocol.Opened)
                 {
                     e.Cancel = true;
                     return;
