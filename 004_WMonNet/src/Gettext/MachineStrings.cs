@@ -12,7 +12,7 @@ namespace Gettext
     public class MachineStrings
     {
         static object resourceManLock = new object();
-        static Dictionary<string, IEnumerable<ResourceManager>> resourceMan = null;
+        static System.Collections.Concurrent.ConcurrentDictionary<string, IEnumerable<ResourceManager>> resourceMan = null;
         static CultureInfo resourceCulture = null;
         /// <summary>
         /// Path pattern read once from appSettings, defaulting to culture folder then resource .po
@@ -40,14 +40,14 @@ namespace Gettext
             if (machine == null)
                 return null;
 
-            // Double checked creation; the dictionary itself is read without the lock elsewhere.
+            // Double checked creation; the dictionary is safe to read while another thread adds.
             if (resourceMan == null)
             {
                 lock (resourceManLock)
                 {
                     if (resourceMan == null)
                     {
-                        resourceMan = new Dictionary<string, IEnumerable<ResourceManager>>();
+                        resourceMan = new System.Collections.Concurrent.ConcurrentDictionary<string, IEnumerable<ResourceManager>>();
                     }
                 }
             }

@@ -41,12 +41,13 @@ namespace WMonNet
           if (int.TryParse (node.InnerText, out MsDelayWrParameter))
             Cnf.MsDelayWrParameter = MsDelayWrParameter;
         }
+        return true;
       }
       catch(Exception ex) {
         log4net.ILog log = log4net.LogManager.GetLogger (MethodInfo.GetCurrentMethod().DeclaringType);
         log.ErrorFormat("Error reading the parameter from file {0} {1}", fileName, ex);
       }
-      // Returns false on every path, even after a successful read.
+      // Returns false when the file is missing or cannot be read.
       return false;
     }
     

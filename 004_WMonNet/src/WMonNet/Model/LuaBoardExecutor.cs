@@ -31,10 +31,10 @@ namespace WMonNet.Model
         }
 
         /// <summary>
-        /// Static, so Stop on any executor wakes a Delay in any script; it is never signalled by a
-        /// script, only by Stop.
+        /// One per executor, so Stop wakes only the Delay of this executor's script; it is never
+        /// signalled by a script, only by Stop.
         /// </summary>
-        static AutoResetEvent mutexDelay = new AutoResetEvent(false);
+        AutoResetEvent mutexDelay = new AutoResetEvent(false);
         public delegate void delay(int time);
         public delegate void log(string message);
         LuaGlobal environment;
@@ -61,7 +61,7 @@ namespace WMonNet.Model
 
             environment = lua.CreateEnvironment();
 
-            // Script calls to delay and log reach the static methods below on the worker thread.
+            // Script calls to delay and log reach the methods below on the worker thread.
             environment.DefineFunction("delay", new delay(Delay));
             environment.DefineFunction("log", new log(Log));
 
@@ -116,7 +116,7 @@ namespace WMonNet.Model
         /// Add a delay in millliseconds, included also the code time execution
         /// </summary>
         /// <param name="time">Time in milliseconds</param>
-        private static void Delay(int time)
+        private void Delay(int time)
         {
             // Waits up to time ms or until Stop sets the event, so a stopped script does not sit
             // out a long delay.

@@ -174,7 +174,9 @@ namespace System.Windows.Forms
             // Measures the prompt wrapped to the label width, and the label only grows. Example: a
             // 13 px label whose prompt wraps to 3 lines measuring 39 px becomes 43 px after the 4
             // px padding.
-            Size tSize = f.lblPrompt.CreateGraphics().MeasureString(prompt, f.lblPrompt.Font, f.ClientRectangle.Width - 10).ToSize();
+            Size tSize;
+            using (Graphics g = f.lblPrompt.CreateGraphics())
+                tSize = g.MeasureString(prompt, f.lblPrompt.Font, f.ClientRectangle.Width - 10).ToSize();
             if (tSize.Height > f.lblPrompt.Height)
             {
                 tSize.Width += 4;
