@@ -123,10 +123,10 @@ namespace ALDATEC
             parameters.Remove(passwordParameter);
             parameters.Insert(index++, passwordParameter);
 
-            var test = parameters.FirstOrDefault(i => i.idVar == (Int32)IDPars.DefaultSet);
+            var defaultSet = parameters.FirstOrDefault(i => i.idVar == (Int32)IDPars.DefaultSet);
 
-            if (test != null)
-                parameters.Remove(test);
+            if (defaultSet != null)
+                parameters.Remove(defaultSet);
 
             // Each index++ happens only on success, so any missing parameter leaves no gap in the
             // order.
@@ -152,25 +152,25 @@ namespace ALDATEC
                 index++;
             
             // These parameters are removed from the list, so they are neither shown nor written.
-            var brands = parameters.FirstOrDefault(i => i.idVar == (Int32)IDPars.SpeedReference);
+            var speedReference = parameters.FirstOrDefault(i => i.idVar == (Int32)IDPars.SpeedReference);
 
-            if (brands != null)
-                parameters.Remove(brands);
+            if (speedReference != null)
+                parameters.Remove(speedReference);
 
             var address = parameters.FirstOrDefault(i => i.idVar == (Int32)IDPars.Address);
 
             if (address != null)
                 parameters.Remove(address);
 
-            var printStatus = parameters.FirstOrDefault(i => i.idVar == (Int32)IDPars.MinutesRun);
+            var minutesRun = parameters.FirstOrDefault(i => i.idVar == (Int32)IDPars.MinutesRun);
 
-            if (printStatus != null)
-                parameters.Remove(printStatus);
+            if (minutesRun != null)
+                parameters.Remove(minutesRun);
 
-            var startStop = parameters.FirstOrDefault(i => i.idVar == (Int32)IDPars.HoursRun);
+            var hoursRun = parameters.FirstOrDefault(i => i.idVar == (Int32)IDPars.HoursRun);
 
-            if (startStop != null)
-                parameters.Remove(startStop);
+            if (hoursRun != null)
+                parameters.Remove(hoursRun);
         }
 
         /// <summary>
