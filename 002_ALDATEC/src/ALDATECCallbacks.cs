@@ -49,8 +49,7 @@ namespace ALDATEC
         {
             get
             {
-                var model = new ModelVar();
-                return model;
+                return new ModelVar();
             }
         }
 
@@ -58,8 +57,7 @@ namespace ALDATEC
         {
             get
             {
-                var version = new VersionVar();
-                return version;
+                return new VersionVar();
             }
         }
     }
