@@ -120,8 +120,8 @@ namespace ALDATEC
                 Update(analogInput, IDVars.AnalogInput, "V", "N1");
                 Update(Error1, IDVars.Error1, string.Empty);
                 Update(Error2, IDVars.Error2, string.Empty);
-                Update(ledStart, 1);
-                Update(ledReverse, 2);
+                Update(ledStart, (uint)DInputValue.LedStart);
+                Update(ledReverse, (uint)DInputValue.LedReverse);
             };
         }
 
@@ -252,9 +252,9 @@ namespace ALDATEC
                 if (var != null) var.PropertyChanged += (s, ev) => Update(Error2, IDVars.Error2, string.Empty);
                 // The same digital input word feeds both LEDs, each with its own bit.
                 var = inverter.Find(IDVars.DigitalInput);
-                if (var != null) var.PropertyChanged += (s, ev) => Update(ledStart, 1);
+                if (var != null) var.PropertyChanged += (s, ev) => Update(ledStart, (uint)DInputValue.LedStart);
                 var = inverter.Find(IDVars.DigitalInput);
-                if (var != null) var.PropertyChanged += (s, ev) => Update(ledReverse, 2);
+                if (var != null) var.PropertyChanged += (s, ev) => Update(ledReverse, (uint)DInputValue.LedReverse);
             }
         }
 
