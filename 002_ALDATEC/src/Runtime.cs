@@ -274,7 +274,7 @@ namespace ALDATEC
         /// </summary>
         private static GesVar GetSpeed()
         {
-            GesVar sp = new GesVar(66);
+            GesVar sp = new GesVar((int)IDPars.SpeedReference);
             sp.IsParameter = true;
             sp.Multiplier = 0.1;
             return sp;
