@@ -596,7 +596,7 @@ namespace Updater
             // Reports progress as a percentage of the stream length. An empty stream gives a
             // division by zero in floating point, not an exception.
             Mod8.ProgressCallback cb = (int cur, int max) => { if (Progress != null) Progress(this, new ProgressEventArgs(fname_remote, (float)(cur * 100.0 / max))); };
-            Mod8.MOD8_ERROR OpRes = SendSxFile(fd, unitID, subUnitID, stream, fname_remote, Progress == null ? (Mod8.ProgressCallback)null : cb);
+            Mod8.MOD8_ERROR OpRes = SendSxFile(fd, unitID, subUnitID, stream, fname_remote, Progress == null ? null : cb);
 
             if (OpRes == Mod8.MOD8_ERROR.NO_ERROR)
                 return (int)Mod8.MOD8_ERROR.NO_ERROR;
