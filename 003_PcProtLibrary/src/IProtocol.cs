@@ -47,9 +47,9 @@ namespace PcProtLibrary
 
 		bool Opened { get; }
 		/// <summary>
-		/// isTcpIp picks how p1 and p2 are used; p3 is a serial Parity.
+		/// isTcpIp picks how comStr and baudRate are used; parity is a serial Parity.
 		/// </summary>
-		bool Connect(string p1, int p2, Parity p3, bool isTcpIp);
+		bool Connect(string comStr, int baudRate, Parity parity, bool isTcpIp);
 		void Close();
 		Statistic Statistics { get; }
 

@@ -91,9 +91,9 @@ namespace PcProtLibrary
         /// <summary>
         /// For a network link comStr is the host name and baudRate carries the TCP port number.
         /// </summary>
-        public bool Connect(string comStr, int baudRate, Parity parity, bool IsTcpIp = false)
+        public bool Connect(string comStr, int baudRate, Parity parity, bool isTcpIp = false)
         {
-            if (!IsTcpIp)
+            if (!isTcpIp)
             {
                 try
                 {
