@@ -446,7 +446,7 @@ namespace PcProtLibrary
         /// <summary>
         /// Чтение осциллограммы
         /// </summary>
-        public bool Read(int devideId, IList<GesTrace> trace)
+        public bool Read(int deviceId, IList<GesTrace> trace)
         {
             return false;
         }
@@ -537,22 +537,22 @@ namespace PcProtLibrary
                 return false;
 
             // Discrete inputs are the digital items with isOut false.
-            List<GesIO> outputs = dio.Where(i => !i.isOut && i.isDigital).OrderBy(i => i.id).ToList();
-            if (!outputs.IsEmpty())
+            List<GesIO> inputs = dio.Where(i => !i.isOut && i.isDigital).OrderBy(i => i.id).ToList();
+            if (!inputs.IsEmpty())
             {
                 #region Read
                 try
                 {
-                    int iMin = outputs.Min(i => i.id);
-                    int iMax = outputs.Max(i => i.id);
+                    int iMin = inputs.Min(i => i.id);
+                    int iMax = inputs.Max(i => i.id);
 
                     ModbusMaster lMaster = master;
                     if ((lMaster == null) || (lMaster.Transport == null))
                         return false;
                     // Range from the lowest to the highest id, gaps included, in a single request.
                     bool[] data = lMaster.ReadInputs((byte)deviceId, (ushort)iMin, (ushort)(iMax - iMin + 1));
-                    for (int i = 0; i < outputs.Count; i++)
-                        outputs[i].value = Convert.ToInt32(data[outputs[i].id - iMin]);
+                    for (int i = 0; i < inputs.Count; i++)
+                        inputs[i].value = Convert.ToInt32(data[inputs[i].id - iMin]);
                     Statistics.ReadSuccess++;
                 }
                 catch (SlaveException)
@@ -597,22 +597,22 @@ namespace PcProtLibrary
                 return false;
 
             // Every analog item, input or output, is read from the input registers.
-            List<GesIO> outputs = dio.Where(i => !i.isDigital).OrderBy(i => i.id).ToList();
-            if (!outputs.IsEmpty())
+            List<GesIO> analogs = dio.Where(i => !i.isDigital).OrderBy(i => i.id).ToList();
+            if (!analogs.IsEmpty())
             {
                 #region Read
                 try
                 {
-                    int iMin = outputs.Min(i => i.id);
-                    int iMax = outputs.Max(i => i.id);
+                    int iMin = analogs.Min(i => i.id);
+                    int iMax = analogs.Max(i => i.id);
 
                     ModbusMaster lMaster = master;
                     if ((lMaster == null) || (lMaster.Transport == null))
                         return false;
                     ushort[] data = lMaster.ReadInputRegisters((byte)deviceId, (ushort)iMin, (ushort)(iMax - iMin + 1));
                     // Each value is taken at its id's offset from iMin, AI and AO alike.
-                    for (int i = 0; i < outputs.Count; i++)
-                        outputs[i].value = data[outputs[i].id - iMin];
+                    for (int i = 0; i < analogs.Count; i++)
+                        analogs[i].value = data[analogs[i].id - iMin];
                     Statistics.ReadSuccess++;
                 }
                 catch (SlaveException)
@@ -1146,7 +1146,7 @@ namespace PcProtLibrary
                             // 5000 gives 100 - 5000/100 = 50. Beyond 10000 no more events are
                             // raised.
                             if (recordNo <= 10000)
-                                DelProgress(100 - (10000 - recordNo) / 100);
+                                OnProgressChanged(100 - (10000 - recordNo) / 100);
                         }
                         // Counted even when an empty reply ends the download.
                         Statistics.ReadSuccess++;
@@ -1191,10 +1191,10 @@ namespace PcProtLibrary
         /// <summary>
         /// Raised on the calling thread, between requests.
         /// </summary>
-        private void DelProgress(int v)
+        private void OnProgressChanged(int progress)
         {
             if (ProgressChanged != null)
-                ProgressChanged(this, new ProgressChangedEventArgs(v, null));
+                ProgressChanged(this, new ProgressChangedEventArgs(progress, null));
         }
 
         #endregion
