@@ -19,7 +19,7 @@ namespace PcProtLibrary
 		/// </summary>
 		public SerCom(int sizeBuff, byte stx, byte etx, byte esc, int msToutRx, byte myAdd, bool withAdd) : base(sizeBuff, 64, withAdd ? 7 : 5, msToutRx, myAdd, withAdd)
 		{
-			idComType = 101;
+			idComType = ID_SER_COM;
 			this.MaxHeaderEsc = this.HeaderSize - 2;
 			this.Stx = stx;
 			this.Etx = etx;

@@ -33,7 +33,7 @@ namespace PcProtLibrary
         public TcpCom(int sizeBuff, byte stx, byte etx, byte esc, int msToutRx, byte myAdd, bool withAdd )
             : base(TcpCom.SIZE_BUFF, TcpCom.SIZE_BUFF, withAdd ? 7 : 5, msToutRx, myAdd, withAdd)
         {
-	        idComType = 102;
+	        idComType = ID_TCP_COM;
 	        this.MaxHeaderEsc = this.HeaderSize - 2;
 	        this.Stx = stx;
 	        this.Etx = etx;
