@@ -443,7 +443,7 @@ namespace PcProtLibrary
 			{
 				// A reply counts only if byte 0 is 1 and there are more than 6 bytes. Bytes 3 and
 				// 4 carry the echoed id, byte 5 the type, and the value starts at byte 6.
-				if (gesCom.frameRxOk && gesCom.nBRx > 6 && msgDataRx[0] == 1)
+				if (gesCom.frameRxOk && gesCom.nBRx > 6 && msgDataRx[0] == GesCom.ESITO_OK)
 				{
 					int id = (msgDataRx[3] << 8) + msgDataRx[4];
 					TVarDef t = (TVarDef)msgDataRx[5];
@@ -502,7 +502,7 @@ namespace PcProtLibrary
 			if (TxCmdWriteVar(x, dstAdd))
 			{
 				// As for reads, the frame must be valid and the status byte in msgDataRx[0] 1.
-				if (frameRxOk && msgDataRx[0] == 1)
+				if (frameRxOk && msgDataRx[0] == GesCom.ESITO_OK)
 				{
 					ret = true;
 				}
@@ -540,7 +540,7 @@ namespace PcProtLibrary
 				// Reply layout: status, then the software version high and low bytes, then two
 				// skipped bytes, then optional counts and the protocol version. Any field beyond
 				// nBRx reads as 0, which keeps short replies from older boards valid.
-				if (msgDataRx[i++] == 1)
+				if (msgDataRx[i++] == GesCom.ESITO_OK)
 				{
 					x.vers_sw_h = msgDataRx[i++];
 					x.vers_sw_l = msgDataRx[i++];
@@ -591,7 +591,7 @@ namespace PcProtLibrary
 			msgDataTx[2] = (byte)(idGrp >> 8); // Address of the first byte of the var 
 			msgDataTx[3] = (byte)(idGrp); // Start address MSB first
 
-			if (TxMsgWaitAnsw(ref msgDataTx, dstAdd, MsToutRxAnsw) && frameRxOk && msgDataRx[0] == 1)
+			if (TxMsgWaitAnsw(ref msgDataTx, dstAdd, MsToutRxAnsw) && frameRxOk && msgDataRx[0] == GesCom.ESITO_OK)
 			{
 				// The value comes back big-endian in bytes 3 and 4, giving a range of 0 to 65535.
 				val = ((msgDataRx[3]) << 8) + (msgDataRx[4]);
@@ -620,7 +620,7 @@ namespace PcProtLibrary
 			msgDataTx[2] = (byte)(idGrp >> 8); // Address of the first byte of the var 
 			msgDataTx[3] = (byte)(idGrp); // Start address MSB first
 
-			if (TxMsgWaitAnsw(ref msgDataTx, dstAdd, MsToutRxAnsw) && frameRxOk && msgDataRx[0] == 1)
+			if (TxMsgWaitAnsw(ref msgDataTx, dstAdd, MsToutRxAnsw) && frameRxOk && msgDataRx[0] == GesCom.ESITO_OK)
 			{
 				val = ((msgDataRx[3]) << 8) + (msgDataRx[4]);
 				ret = true;
@@ -652,7 +652,7 @@ namespace PcProtLibrary
 			msgDataTx[4] = (byte)(val >> 8);
 			msgDataTx[5] = (byte)val;
 
-			return TxMsgWaitAnsw(ref msgDataTx, dstAdd, MsToutRxAnsw) && frameRxOk && msgDataRx[0] == 1;
+			return TxMsgWaitAnsw(ref msgDataTx, dstAdd, MsToutRxAnsw) && frameRxOk && msgDataRx[0] == GesCom.ESITO_OK;
 		}
 
 		//! transmit a request to save variables permanent
@@ -704,7 +704,7 @@ namespace PcProtLibrary
 			bool ret = false;
 			if (TxCmdSavePermanent(dstAdd) && frameRxOk)
 			{
-				if (msgDataRx[0] == 1)
+				if (msgDataRx[0] == GesCom.ESITO_OK)
 				{
 					ret = true;
 				}
@@ -730,7 +730,7 @@ namespace PcProtLibrary
 			msgDataTx[2] = (byte)(idAn >> 8); // Address of the first byte of the var 
 			msgDataTx[3] = (byte)(idAn); // Start address MSB first
 
-			if (TxMsgWaitAnsw(ref msgDataTx, dstAdd, MsToutRxAnsw) && frameRxOk && msgDataRx[0] == 1)
+			if (TxMsgWaitAnsw(ref msgDataTx, dstAdd, MsToutRxAnsw) && frameRxOk && msgDataRx[0] == GesCom.ESITO_OK)
 			{
 				val = ((msgDataRx[3]) << 8) + (msgDataRx[4]);
 				ret = true;
