@@ -557,7 +557,7 @@ namespace PcProtLibrary
         public bool CmdFileOpen(string fileName, long fileAddress, long fileSize, bool modeWr, int fileTimeout = 0)
         {
             return xCom.SendCmdFileOpen(fileName, fileAddress, fileSize,
-                modeWr ? (byte)1 : (byte)0, destAdd, fileTimeout);
+                modeWr ? (byte)AppProtCom.TFileModeDef.HW_FMODE_WRITE : (byte)AppProtCom.TFileModeDef.HW_FMODE_READ, destAdd, fileTimeout);
         }
 
         public bool CmdFileWrite(ref Byte[] blk, int lenBlk)
