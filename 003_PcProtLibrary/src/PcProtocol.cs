@@ -212,11 +212,11 @@ namespace PcProtLibrary
         // issue a READ VARIABLE  command 
         // INPUT 
         //   var: Variable to read
-        public bool CmdReadBoardThisVar(GesVar k)
+        public bool CmdReadBoardThisVar(GesVar var)
         {
             bool ret;
             lock (Mux)
-                ret = xCom.TxRxCmdReadVar(k, destAdd);
+                ret = xCom.TxRxCmdReadVar(var, destAdd);
             return ret;
         }
 
@@ -224,11 +224,11 @@ namespace PcProtLibrary
         // INPUT 
         //   Var  : Variable
         //   enAutomaticSave: Set TRUE to save par into FLASH
-        public bool CmdWriteBoardThisVar(GesVar k, bool enAutoSavePar = true)
+        public bool CmdWriteBoardThisVar(GesVar var, bool enAutoSavePar = true)
         {
             bool ret = false;
             lock (Mux)
-                if ((ret = xCom.TxRxCmdWriteVar(k, destAdd)) && (k.IsParameter & enAutoSavePar))
+                if ((ret = xCom.TxRxCmdWriteVar(var, destAdd)) && (var.IsParameter & enAutoSavePar))
                     xCom.SavePermanetVar(destAdd);
             return ret;
         }
@@ -499,9 +499,9 @@ namespace PcProtLibrary
         {
             return xCom.readTrace(trace, destAdd);
         }
-        public bool Read(int DeviceId, IList<GesTrace> trace)
+        public bool Read(int deviceId, IList<GesTrace> trace)
         {
-            return xCom.readTrace(trace, (byte)DeviceId);
+            return xCom.readTrace(trace, (byte)deviceId);
         }
         //###################################  CONFIGURATION ############## 
         // Issue the eraseConfigIO
