@@ -49,8 +49,8 @@ namespace PcProtLibrary
             this.msgDataTx[3] = (byte)x.idLogico;
 
             this.msgDataTx[4] = (byte)x.idFisico;
-            this.msgDataTx[5] = (byte)x.pnp;
-            this.msgDataTx[6] = (byte)x.stLogico;
+            this.msgDataTx[5] = x.pnp;
+            this.msgDataTx[6] = x.stLogico;
             // msfiltro is sent as 16 bits, so values above 65535 lose their upper bits; 300 ms
             // goes as 0x01, 0x2C.
             this.msgDataTx[7] = (byte)(x.msfiltro >> 8);
@@ -80,8 +80,8 @@ namespace PcProtLibrary
             {
                 // Assigning through the idFisico property turns 0xFF into -1.
                 x.idFisico = msgDataRx[2];
-                x.pnp = (byte)msgDataRx[3];
-                x.stLogico = (byte)msgDataRx[4];
+                x.pnp = msgDataRx[3];
+                x.stLogico = msgDataRx[4];
                 // Example: bytes 0x01, 0x2C give 300.
                 x.msfiltro = (msgDataRx[5] << 8) + msgDataRx[6];
                 x.isValid = true;
@@ -299,7 +299,7 @@ namespace PcProtLibrary
             this.msgDataTx[0] = 3;
             this.msgDataTx[1] = cmd;
             this.msgDataTx[2] = (byte)GS_APP_TRACE.GES_TRACE_TYPE_R;
-            this.msgDataTx[3] = (byte)traceType;
+            this.msgDataTx[3] = traceType;
 
             return TxMsgWaitAnsw(ref msgDataTx, dstAdd, MsToutRxAnsw, true);
         }

@@ -171,25 +171,25 @@ namespace PcProtLibrary
 
         public int GET_WORD_PAR(ref byte[] buff)
         {
-            return ((int)(buff[0]) << 8) + (int)(buff[1]);
+            return (buff[0] << 8) + buff[1];
         }
 
         public int SET_LONG_PAR(ref byte[] buff, int id, long val)
         {
-            buff[id] = (byte)((long)val >> 24);
+            buff[id] = (byte)(val >> 24);
             id++;
-            buff[id] = (byte)((long)val >> 16);
+            buff[id] = (byte)(val >> 16);
             id++;
-            buff[id] = (byte)((long)val >> 8);
+            buff[id] = (byte)(val >> 8);
             id++;
-            buff[id] = (byte)((long)val);
+            buff[id] = (byte)val;
             return (4);
         }
 
         public int SET_WORD_PAR(ref byte[] buff, int val)
         {
-            buff[0] = (byte)((int)val >> 8);
-            buff[1] = (byte)((int)val);
+            buff[0] = (byte)(val >> 8);
+            buff[1] = (byte)val;
             return (2);
         }
 
@@ -198,8 +198,8 @@ namespace PcProtLibrary
             esc = false;
             // The checksum starts at 0xAA. The frame is good when the XOR of every unescaped byte
             // after STX returns it to 0.
-            lrc = (byte)0xAA;
-            nByteRxMsg = (int)0;
+            lrc = 0xAA;
+            nByteRxMsg = 0;
             rxHeader = (int)RxHeader.RxStx;
         }
 

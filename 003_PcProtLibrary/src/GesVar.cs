@@ -729,7 +729,7 @@ namespace PcProtLibrary
 				}
 				else if (isNumber())
 				{
-					double tmp = (double)val / (double)Multiplier;
+					double tmp = (double)val / Multiplier;
 					if (_lvalue != tmp || !_isInitialized)
 					{
 						_lvalue = (Int64)tmp;
