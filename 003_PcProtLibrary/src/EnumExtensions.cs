@@ -13,8 +13,7 @@ namespace PcProtLibrary
         /// </summary>
         public static string[] GetDisplayNames(this Enum enumeration)
         {
-            var type = enumeration.GetType();
-            return GetDisplayNames(type);
+            return GetDisplayNames(enumeration.GetType());
         }
 
         /// <summary>

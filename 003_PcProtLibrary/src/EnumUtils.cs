@@ -27,9 +27,7 @@ namespace PcProtLibrary
                 if (list == null)
                     list = new List<NameValue<T>>();
 
-                var name = names[i];
-                var value = values[i];
-                list.Add(new NameValue<T>() { Name = name, Value = value });
+                list.Add(new NameValue<T>() { Name = names[i], Value = values[i] });
             }
             return list;
         }

@@ -384,8 +384,7 @@ namespace PcProtLibrary
 						{
 							idx = len;
 						}
-						string str = System.Text.Encoding.ASCII.GetString(buff, 0, idx);
-						_strValue = str;
+						_strValue = System.Text.Encoding.ASCII.GetString(buff, 0, idx);
 						break;
 					}
 				case (TVarDef.TYPE_ASCII):
@@ -966,8 +965,7 @@ namespace PcProtLibrary
 				{
 					this.bitFieldMemoList = new BitFieldMemoList();
 				}
-				BitFieldMemo newBfMemo = new BitFieldMemo(bit, str);
-				this.bitFieldMemoList.Add(newBfMemo);
+				this.bitFieldMemoList.Add(new BitFieldMemo(bit, str));
 
 
 			return retVal;
