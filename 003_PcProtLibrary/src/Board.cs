@@ -119,40 +119,40 @@ namespace PcProtLibrary
             updateIODescriptionFromDictionary(AIList, dict);
             updateIODescriptionFromDictionary(AOList, dict);
         }
-        bool initDI(IList<GesIO> varList)
+        bool initDI(IList<GesIO> ioList)
         {
             // IO ids are 1-based, running from 1 to the count the board reports.
             for (int i = 1; i <= info.n_dinput; i++)
             {
                 GesIO v = new GesIO(i, false);
-                varList.Add(v);
+                ioList.Add(v);
             }
             return true;
         }
-        bool initDO(IList<GesIO> varList)
+        bool initDO(IList<GesIO> ioList)
         {
             for (int i = 1; i <= info.n_doutput; i++)
             {
                 GesIO v = new GesIO(i, true);
-                varList.Add(v);
+                ioList.Add(v);
             }
             return true;
         }
-        bool initAI(IList<GesIO> varList)
+        bool initAI(IList<GesIO> ioList)
         {
             for (int i = 1; i <= info.n_ainput; i++)
             {
                 GesIO v = new GesIO(i, false, false);
-                varList.Add(v);
+                ioList.Add(v);
             }
             return true;
         }
-        bool initAO(IList<GesIO> varList)
+        bool initAO(IList<GesIO> ioList)
         {
             for (int i = 1; i <= info.n_aoutput; i++)
             {
                 GesIO v = new GesIO(i, true, false);
-                varList.Add(v);
+                ioList.Add(v);
             }
             return true;
         }
@@ -245,14 +245,14 @@ namespace PcProtLibrary
                 }
             }
         }
-        public void LoadXmlDataDict(Stream dictFileName, IList<GesVar> varXml, int loginLevel = 0)
+        public void LoadXmlDataDict(Stream dictStream, IList<GesVar> varXml, int loginLevel = 0)
         {
             XmlDocument doc = new XmlDocument();
             // Any error, including malformed XML, is swallowed; entries added before the failure
             // stay in varXml and FileList.
             try
             {
-                doc.Load(dictFileName);
+                doc.Load(dictStream);
                 foreach (XmlNode nn in doc.SelectNodes("/config/varTable/varItem"))
                 {
                     var gesvar = LoadXmlData(nn);
