@@ -881,12 +881,12 @@ namespace PcProtLibrary
         /// </summary>
         public bool Write(int deviceId, GesIO dio)
         {
-            IList<GesIO> digs = new List<GesIO>();
-            digs.Add(dio);
+            IList<GesIO> dioList = new List<GesIO>();
+            dioList.Add(dio);
             if (dio.isDigital)
-                return WriteOutputs(deviceId, digs);
+                return WriteOutputs(deviceId, dioList);
             else
-                return WriteAnalogs(deviceId, digs);
+                return WriteAnalogs(deviceId, dioList);
         }
 
         private bool WriteOutputs(int deviceId, IEnumerable<GesIO> dio)
