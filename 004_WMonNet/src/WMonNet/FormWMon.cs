@@ -277,7 +277,7 @@ namespace WMonNet
                     gesBoard.DscBoard.Plugins = null;
                 }
 
-            var appVersion = gesBoard.user != null ? gesBoard.user.Name : null;
+            var userName = gesBoard.user != null ? gesBoard.user.Name : null;
             // boardLevel keeps its default of 10000 when there is no user; it is the limit plugin
             // contents are checked against.
             if (gesBoard.user != null)
@@ -286,8 +286,8 @@ namespace WMonNet
             gesBoard.DscBoard = board;
 
             var log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
-            if (appVersion != null)
-                log.InfoFormat("Change board - user {0} board {1}", appVersion, board.name);
+            if (userName != null)
+                log.InfoFormat("Change board - user {0} board {1}", userName, board.name);
             else
                 log.InfoFormat("Change board - board {0}", board.name);
 
