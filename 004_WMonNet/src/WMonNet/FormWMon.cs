@@ -545,7 +545,7 @@ namespace WMonNet
         /// Reads one row with a width per column. Returns null when the bytes left cannot hold the
         /// next column, or on an unsupported size, so the caller stops at a short last row.
         /// </summary>
-        Record SaveRecord(List<Header> headers, BinaryReader reader)
+        Record ReadRecord(List<Header> headers, BinaryReader reader)
         {
             Record record = new Record();
 
@@ -632,7 +632,7 @@ namespace WMonNet
                                 // invalid; what was read before that is still shown.
                                 while (reader.BaseStream.Position < reader.BaseStream.Length)
                                 {
-                                    Record r = SaveRecord(headers, reader);
+                                    Record r = ReadRecord(headers, reader);
 
                                     if (r == null)
                                         break;
