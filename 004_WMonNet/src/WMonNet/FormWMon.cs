@@ -808,33 +808,33 @@ namespace WMonNet
                             // MatchBoardVersion is set, the highest profile version not above the
                             // board's, then a profile with no version; then any profile for the
                             // board; last the current combo choice.
-                            var msz = infoGen.Boards.FirstOrDefault(i => i.Same(info.Board) && i.Version == info.Version);
+                            var match = infoGen.Boards.FirstOrDefault(i => i.Same(info.Board) && i.Version == info.Version);
                             if (!Properties.Settings.Default.MatchBoardVersion)
                             {
-                                if (msz == null) // search last version
-                                    msz = infoGen.Boards.Where(i => i.Same(info.Board) && (String.Compare(i.Version, info.Version) <= 0)).OrderByDescending(i => i.Version).FirstOrDefault();
-                                if (msz == null)
-                                    msz = infoGen.Boards.FirstOrDefault(i => i.Same(info.Board) && String.IsNullOrEmpty(i.Version));
+                                if (match == null) // search last version
+                                    match = infoGen.Boards.Where(i => i.Same(info.Board) && (String.Compare(i.Version, info.Version) <= 0)).OrderByDescending(i => i.Version).FirstOrDefault();
+                                if (match == null)
+                                    match = infoGen.Boards.FirstOrDefault(i => i.Same(info.Board) && String.IsNullOrEmpty(i.Version));
                             }
-                            if (msz == null)
-                                msz = infoGen.Boards.FirstOrDefault(i => i.Same(info.Board));
-                            if (msz == null)
-                                msz = toolStripComboBoxBoard.SelectedItem as TBoard;
+                            if (match == null)
+                                match = infoGen.Boards.FirstOrDefault(i => i.Same(info.Board));
+                            if (match == null)
+                                match = toolStripComboBoxBoard.SelectedItem as TBoard;
 
-                            if (msz != null)
+                            if (match != null)
                             {
                                 // With no board loaded yet, SelectBoard is called directly when
                                 // the combo already shows the match, because setting the same
                                 // value would not raise the change event.
                                 if (gesBoard.DscBoard == null)
                                 {
-                                    if ((string)toolStripComboBoxBoard.ComboBox.SelectedValue == msz.name)
-                                        SelectBoard(msz);
+                                    if ((string)toolStripComboBoxBoard.ComboBox.SelectedValue == match.name)
+                                        SelectBoard(match);
                                     else
-                                        toolStripComboBoxBoard.ComboBox.SelectedValue = msz.name;
+                                        toolStripComboBoxBoard.ComboBox.SelectedValue = match.name;
                                 }
-                                else if ((string)toolStripComboBoxBoard.ComboBox.SelectedValue != msz.name)
-                                    toolStripComboBoxBoard.ComboBox.SelectedValue = msz.name;
+                                else if ((string)toolStripComboBoxBoard.ComboBox.SelectedValue != match.name)
+                                    toolStripComboBoxBoard.ComboBox.SelectedValue = match.name;
                                 Board.info = info;
                             }
                         }
