@@ -1464,16 +1464,16 @@ namespace WMonNet
         /// </summary>
         void BuildListConnectionAvailable()
         {
-            var ctrls = COMPortInfo.GetCOMPortsInfo();
+            var ports = COMPortInfo.GetCOMPortsInfo();
 
             if (tcp.isValid)
             {
                 var c = new COMPortInfo();
                 c.Name = "TCP:" + tcp.ip + ":" + tcp.port.ToString();
-                ctrls.Add(c);
+                ports.Add(c);
             }
 
-            cbSerialPort.ComboBox.DataSource = ctrls;
+            cbSerialPort.ComboBox.DataSource = ports;
         }
 
         private void cbSerialPort_DropDown(object sender, EventArgs e)
