@@ -612,7 +612,7 @@ namespace WMonNet
                         {
                             using (var reader = new BinaryReader(str))
                             {
-                                string str2 = string.Empty;
+                                string headerLine = string.Empty;
 
                                 // The header is the bytes up to and including the first newline;
                                 // each byte becomes one char, so it is read correctly only as
@@ -620,12 +620,12 @@ namespace WMonNet
                                 while (reader.BaseStream.Position < reader.BaseStream.Length)
                                 {
                                     char c = (char)(reader.ReadByte());
-                                    str2 += c;
+                                    headerLine += c;
                                     if (c == '\n')
                                         break;
                                 }
 
-                                List<Header> headers = JsonConvert.DeserializeObject<List<Header>>(str2);
+                                List<Header> headers = JsonConvert.DeserializeObject<List<Header>>(headerLine);
                                 List<Record> records = new List<Record>();
 
                                 // Rows are read until the stream ends or a row is short or
