@@ -277,7 +277,7 @@ namespace WMonNet
                     gesBoard.DscBoard.Plugins = null;
                 }
 
-            var appVersion = gesBoard.user != null ? gesBoard.user.Name : null;
+            var userName = gesBoard.user != null ? gesBoard.user.Name : null;
             // boardLevel keeps its default of 10000 when there is no user; it is the limit plugin
             // contents are checked against.
             if (gesBoard.user != null)
@@ -286,8 +286,8 @@ namespace WMonNet
             gesBoard.DscBoard = board;
 
             var log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
-            if (appVersion != null)
-                log.InfoFormat("Change board - user {0} board {1}", appVersion, board.name);
+            if (userName != null)
+                log.InfoFormat("Change board - user {0} board {1}", userName, board.name);
             else
                 log.InfoFormat("Change board - board {0}", board.name);
 
@@ -545,7 +545,7 @@ namespace WMonNet
         /// Reads one row with a width per column. Returns null when the bytes left cannot hold the
         /// next column, or on an unsupported size, so the caller stops at a short last row.
         /// </summary>
-        Record SaveRecord(List<Header> headers, BinaryReader reader)
+        Record ReadRecord(List<Header> headers, BinaryReader reader)
         {
             Record record = new Record();
 
@@ -612,7 +612,7 @@ namespace WMonNet
                         {
                             using (var reader = new BinaryReader(str))
                             {
-                                string str2 = string.Empty;
+                                string headerLine = string.Empty;
 
                                 // The header is the bytes up to and including the first newline;
                                 // each byte becomes one char, so it is read correctly only as
@@ -620,19 +620,19 @@ namespace WMonNet
                                 while (reader.BaseStream.Position < reader.BaseStream.Length)
                                 {
                                     char c = (char)(reader.ReadByte());
-                                    str2 += c;
+                                    headerLine += c;
                                     if (c == '\n')
                                         break;
                                 }
 
-                                List<Header> headers = JsonConvert.DeserializeObject<List<Header>>(str2);
+                                List<Header> headers = JsonConvert.DeserializeObject<List<Header>>(headerLine);
                                 List<Record> records = new List<Record>();
 
                                 // Rows are read until the stream ends or a row is short or
                                 // invalid; what was read before that is still shown.
                                 while (reader.BaseStream.Position < reader.BaseStream.Length)
                                 {
-                                    Record r = SaveRecord(headers, reader);
+                                    Record r = ReadRecord(headers, reader);
 
                                     if (r == null)
                                         break;
@@ -808,33 +808,33 @@ namespace WMonNet
                             // MatchBoardVersion is set, the highest profile version not above the
                             // board's, then a profile with no version; then any profile for the
                             // board; last the current combo choice.
-                            var msz = infoGen.Boards.FirstOrDefault(i => i.Same(info.Board) && i.Version == info.Version);
+                            var match = infoGen.Boards.FirstOrDefault(i => i.Same(info.Board) && i.Version == info.Version);
                             if (!Properties.Settings.Default.MatchBoardVersion)
                             {
-                                if (msz == null) // search last version
-                                    msz = infoGen.Boards.Where(i => i.Same(info.Board) && (String.Compare(i.Version, info.Version) <= 0)).OrderByDescending(i => i.Version).FirstOrDefault();
-                                if (msz == null)
-                                    msz = infoGen.Boards.FirstOrDefault(i => i.Same(info.Board) && String.IsNullOrEmpty(i.Version));
+                                if (match == null) // search last version
+                                    match = infoGen.Boards.Where(i => i.Same(info.Board) && (String.Compare(i.Version, info.Version) <= 0)).OrderByDescending(i => i.Version).FirstOrDefault();
+                                if (match == null)
+                                    match = infoGen.Boards.FirstOrDefault(i => i.Same(info.Board) && String.IsNullOrEmpty(i.Version));
                             }
-                            if (msz == null)
-                                msz = infoGen.Boards.FirstOrDefault(i => i.Same(info.Board));
-                            if (msz == null)
-                                msz = toolStripComboBoxBoard.SelectedItem as TBoard;
+                            if (match == null)
+                                match = infoGen.Boards.FirstOrDefault(i => i.Same(info.Board));
+                            if (match == null)
+                                match = toolStripComboBoxBoard.SelectedItem as TBoard;
 
-                            if (msz != null)
+                            if (match != null)
                             {
                                 // With no board loaded yet, SelectBoard is called directly when
                                 // the combo already shows the match, because setting the same
                                 // value would not raise the change event.
                                 if (gesBoard.DscBoard == null)
                                 {
-                                    if ((string)toolStripComboBoxBoard.ComboBox.SelectedValue == msz.name)
-                                        SelectBoard(msz);
+                                    if ((string)toolStripComboBoxBoard.ComboBox.SelectedValue == match.name)
+                                        SelectBoard(match);
                                     else
-                                        toolStripComboBoxBoard.ComboBox.SelectedValue = msz.name;
+                                        toolStripComboBoxBoard.ComboBox.SelectedValue = match.name;
                                 }
-                                else if ((string)toolStripComboBoxBoard.ComboBox.SelectedValue != msz.name)
-                                    toolStripComboBoxBoard.ComboBox.SelectedValue = msz.name;
+                                else if ((string)toolStripComboBoxBoard.ComboBox.SelectedValue != match.name)
+                                    toolStripComboBoxBoard.ComboBox.SelectedValue = match.name;
                                 Board.info = info;
                             }
                         }
@@ -1464,16 +1464,16 @@ namespace WMonNet
         /// </summary>
         void BuildListConnectionAvailable()
         {
-            var ctrls = COMPortInfo.GetCOMPortsInfo();
+            var ports = COMPortInfo.GetCOMPortsInfo();
 
             if (tcp.isValid)
             {
                 var c = new COMPortInfo();
                 c.Name = "TCP:" + tcp.ip + ":" + tcp.port.ToString();
-                ctrls.Add(c);
+                ports.Add(c);
             }
 
-            cbSerialPort.ComboBox.DataSource = ctrls;
+            cbSerialPort.ComboBox.DataSource = ports;
         }
 
         private void cbSerialPort_DropDown(object sender, EventArgs e)
