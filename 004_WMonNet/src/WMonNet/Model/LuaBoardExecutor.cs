@@ -85,11 +85,9 @@ namespace WMonNet.Model
                 {
                     string name = var.ProgramVariable();
 
-                    object tmp = new ClrClass(var);
-
                     // A variable whose name matches an earlier one after ProgramVariable
                     // overwrites it here, while both names are still added to the list.
-                    environment[name] = tmp;
+                    environment[name] = new ClrClass(var);
                     
                     items.Add(new AutocompleteItem(name));
                 }
@@ -98,9 +96,7 @@ namespace WMonNet.Model
                 {
                     string name = var.ProgramVariable();
 
-                    object tmp = new ClrClass(var);
-
-                    environment[name] = tmp;
+                    environment[name] = new ClrClass(var);
 
                     items.Add(new AutocompleteItem(name));
                 }
@@ -147,18 +143,14 @@ namespace WMonNet.Model
             {
                 string name = var.ProgramVariable();
 
-                object tmp = new ClrClass(var);
-
-                environment[name] = tmp;
+                environment[name] = new ClrClass(var);
             }
 
             foreach (GesVar var in board.varList)
             {
                 string name = var.ProgramVariable();
 
-                object tmp = new ClrClass(var);
-
-                environment[name] = tmp;
+                environment[name] = new ClrClass(var);
             }
 
             backgroundWorker1.RunWorkerAsync(program);
