@@ -34,7 +34,7 @@ namespace WMonNet.Model
         /// One per executor, so Stop wakes only the Delay of this executor's script; it is never
         /// signalled by a script, only by Stop.
         /// </summary>
-        AutoResetEvent mutexDelay = new AutoResetEvent(false);
+        AutoResetEvent delayEvent = new AutoResetEvent(false);
         public delegate void delay(int time);
         public delegate void log(string message);
         LuaGlobal environment;
@@ -116,7 +116,7 @@ namespace WMonNet.Model
         {
             // Waits up to time ms or until Stop sets the event, so a stopped script does not sit
             // out a long delay.
-            mutexDelay.WaitOne(time);
+            delayEvent.WaitOne(time);
         }
 
         /// <summary>
@@ -165,7 +165,7 @@ namespace WMonNet.Model
                 backgroundWorker1.CancelAsync();
             // Cancellation is only polled at trace points, so a script blocked in Delay is woken
             // here to reach the next one.
-            mutexDelay.Set();
+            delayEvent.Set();
         }
 
         /// <summary>
@@ -195,7 +195,7 @@ namespace WMonNet.Model
                 LuaChunk chunk = lua.CompileChunk((string)e.Argument, "code.lua", new LuaCompileOptions() { DebugEngine = Debugger });
                 // Reset after compiling, so a Stop from an earlier run does not end the first
                 // delay of this run at once.
-                mutexDelay.Reset();
+                delayEvent.Reset();
 
                 environment.DoChunk(chunk);
             }
