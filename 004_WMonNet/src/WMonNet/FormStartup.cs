@@ -30,8 +30,7 @@ namespace WMonNet
             this.InitializeComponent();
             foreach (TBoard b in boards)
             {
-                String item = b.name;
-                comboBox1.Items.Add(item);
+                comboBox1.Items.Add(b.name);
             }
             // An empty board list throws here because index 0 does not exist.
             comboBox1.SelectedIndex = 0;
