@@ -31,8 +31,7 @@ namespace WMonNet.Components
             foreach (var field in fields)
                 CreateProperty(tb, field.Name, field.Type);
 
-            Type objectType = tb.CreateType();
-            return objectType;
+            return tb.CreateType();
         }
 
         private static TypeBuilder GetTypeBuilder(string type)
