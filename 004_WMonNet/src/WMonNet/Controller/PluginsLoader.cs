@@ -199,8 +199,7 @@ namespace WMonNet.Controller
         private static T Instance<T>(Type pluginType)
         {
             // Needs a public parameterless constructor.
-            object o = Activator.CreateInstance(pluginType);
-            return (T)o;
+            return (T)Activator.CreateInstance(pluginType);
         }
     }
 }
