@@ -56,7 +56,7 @@ namespace WMonNet.Controller
         {
             for (int i = 0; i < list.Count; i++)
             {
-                if (((GesVar)list[i]).idVar == id)
+                if (list[i].idVar == id)
                 {
                     return list[i];
                 }
