@@ -34,7 +34,7 @@ namespace WMonNet.Model
         /// One per executor, so Stop wakes only the Delay of this executor's script; it is never
         /// signalled by a script, only by Stop.
         /// </summary>
-        AutoResetEvent mutexDelay = new AutoResetEvent(false);
+        AutoResetEvent delayEvent = new AutoResetEvent(false);
         public delegate void delay(int time);
         public delegate void log(string message);
         LuaGlobal environment;
@@ -85,11 +85,9 @@ namespace WMonNet.Model
                 {
                     string name = var.ProgramVariable();
 
-                    object tmp = new ClrClass(var);
-
                     // A variable whose name matches an earlier one after ProgramVariable
                     // overwrites it here, while both names are still added to the list.
-                    environment[name] = tmp;
+                    environment[name] = new ClrClass(var);
                     
                     items.Add(new AutocompleteItem(name));
                 }
@@ -98,9 +96,7 @@ namespace WMonNet.Model
                 {
                     string name = var.ProgramVariable();
 
-                    object tmp = new ClrClass(var);
-
-                    environment[name] = tmp;
+                    environment[name] = new ClrClass(var);
 
                     items.Add(new AutocompleteItem(name));
                 }
@@ -120,7 +116,7 @@ namespace WMonNet.Model
         {
             // Waits up to time ms or until Stop sets the event, so a stopped script does not sit
             // out a long delay.
-            mutexDelay.WaitOne(time);
+            delayEvent.WaitOne(time);
         }
 
         /// <summary>
@@ -147,18 +143,14 @@ namespace WMonNet.Model
             {
                 string name = var.ProgramVariable();
 
-                object tmp = new ClrClass(var);
-
-                environment[name] = tmp;
+                environment[name] = new ClrClass(var);
             }
 
             foreach (GesVar var in board.varList)
             {
                 string name = var.ProgramVariable();
 
-                object tmp = new ClrClass(var);
-
-                environment[name] = tmp;
+                environment[name] = new ClrClass(var);
             }
 
             backgroundWorker1.RunWorkerAsync(program);
@@ -173,7 +165,7 @@ namespace WMonNet.Model
                 backgroundWorker1.CancelAsync();
             // Cancellation is only polled at trace points, so a script blocked in Delay is woken
             // here to reach the next one.
-            mutexDelay.Set();
+            delayEvent.Set();
         }
 
         /// <summary>
@@ -203,7 +195,7 @@ namespace WMonNet.Model
                 LuaChunk chunk = lua.CompileChunk((string)e.Argument, "code.lua", new LuaCompileOptions() { DebugEngine = Debugger });
                 // Reset after compiling, so a Stop from an earlier run does not end the first
                 // delay of this run at once.
-                mutexDelay.Reset();
+                delayEvent.Reset();
 
                 environment.DoChunk(chunk);
             }
