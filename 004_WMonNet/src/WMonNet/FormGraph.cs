@@ -79,7 +79,7 @@ namespace WMonNet
                 OxyColor titleAxisColor = axis.TitleColor;
                 axis.TextColor = blue;
                 axis.TitleColor = blue;
-                axis.TitleFontWeight = 700;
+                axis.TitleFontWeight = FontWeights.Bold;
                 plot1.InvalidatePlot();
                 int value1 = (int)interval.TotalSeconds;
                 // The duration is limited to 1 to 3600 seconds. Below 10 seconds, labels show
@@ -98,7 +98,7 @@ namespace WMonNet
                 }
                 axis.TextColor = axisColor;
                 axis.TitleColor = titleAxisColor;
-                axis.TitleFontWeight = 400;
+                axis.TitleFontWeight = FontWeights.Normal;
                 plot1.InvalidatePlot();
             };
             model.Axes.Add(axis);
@@ -187,7 +187,7 @@ namespace WMonNet
                 OxyColor titleAxisColor = axisVertical.TitleColor;
                 axisVertical.TextColor = blue;
                 axisVertical.TitleColor = blue;
-                axisVertical.TitleFontWeight = 700;
+                axisVertical.TitleFontWeight = FontWeights.Bold;
                 plot1.InvalidatePlot();
                 using (var inputBox = new FormRange())
                 {
@@ -203,7 +203,7 @@ namespace WMonNet
                 }
                 axisVertical.TextColor = axisColor;
                 axisVertical.TitleColor = titleAxisColor;
-                axisVertical.TitleFontWeight = 400;
+                axisVertical.TitleFontWeight = FontWeights.Normal;
                 plot1.InvalidatePlot();
             };
             model.Axes.Add(axisVertical);
