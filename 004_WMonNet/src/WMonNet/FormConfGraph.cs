@@ -66,14 +66,14 @@ namespace WMonNet
             int idVar8 = getIdVarFromComboBox(comboBox8);
 
 
-            var scaleVar1 = (decimal)numericUpDown1.Value;
-            var scaleVar2 = (decimal)numericUpDown2.Value;
-            var scaleVar3 = (decimal)numericUpDown3.Value;
-            var scaleVar4 = (decimal)numericUpDown4.Value;
-            var scaleVar5 = (decimal)numericUpDown5.Value;
-            var scaleVar6 = (decimal)numericUpDown6.Value;
-            var scaleVar7 = (decimal)numericUpDown7.Value;
-            var scaleVar8 = (decimal)numericUpDown8.Value;
+            var scaleVar1 = numericUpDown1.Value;
+            var scaleVar2 = numericUpDown2.Value;
+            var scaleVar3 = numericUpDown3.Value;
+            var scaleVar4 = numericUpDown4.Value;
+            var scaleVar5 = numericUpDown5.Value;
+            var scaleVar6 = numericUpDown6.Value;
+            var scaleVar7 = numericUpDown7.Value;
+            var scaleVar8 = numericUpDown8.Value;
 
 
             Properties.Settings.Default.isChartTrace = !checkBox1.Checked;

@@ -170,7 +170,7 @@ namespace WMonNet
                 Key = axis,
                 Minimum = 0,
                 Unit = axis,
-                PositionTier = (int)(axisCount / 2),
+                PositionTier = axisCount / 2,
 
                 TicklineColor = colors[axisCount % colors.Length],
                 TitleColor = colors[axisCount % colors.Length],
