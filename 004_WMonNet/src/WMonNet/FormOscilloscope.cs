@@ -224,8 +224,7 @@ namespace WMonNet
         serie.YAxisKey = h.UM;
         serie.StrokeThickness = 0.5;
         // The color comes from the axis Tag, so all channels with the same unit share a color.
-        var c = model.Axes.FirstOrDefault(i => i.Key == serie.YAxisKey).Tag;
-        serie.Color = (OxyColor)c;
+        serie.Color = (OxyColor)model.Axes.FirstOrDefault(i => i.Key == serie.YAxisKey).Tag;
         model.Series.Add(serie);
       }
     }
@@ -431,7 +430,7 @@ namespace WMonNet
     /// bits. Returns null when the stream is too short or a size is not supported, which ends
     /// parsing.
     /// </summary>
-    FormWMon.Record SaveRecord(List<FormWMon.Header> headers, BinaryReader reader)
+    FormWMon.Record ReadRecord(List<FormWMon.Header> headers, BinaryReader reader)
     {
       var record = new FormWMon.Record();
       foreach (var h in headers)
@@ -486,7 +485,7 @@ namespace WMonNet
           var records = new List<FormWMon.Record>();
           while (reader.BaseStream.Position < reader.BaseStream.Length)
           {
-            FormWMon.Record record = SaveRecord(headers, reader);
+            FormWMon.Record record = ReadRecord(headers, reader);
             if (record == null)
               break;
             records.Add(record);
