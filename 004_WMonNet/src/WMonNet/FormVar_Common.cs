@@ -55,8 +55,7 @@ namespace WMonNet
             {
                 infoList = value;
 
-                var objectList = infoList.GroupBy(i => ((GesVar)i).Group);
-                objectListView1.ShowGroups = objectList.Count() > 1;
+                objectListView1.ShowGroups = infoList.GroupBy(i => ((GesVar)i).Group).Count() > 1;
                 objectListView1.SetObjects(infoList);
 
                 if (board != null && board.Protocol != null) 
@@ -368,8 +367,7 @@ namespace WMonNet
             {
                 if (infoList != null)
                 { 
-                    var objectList = infoList.GroupBy(i => ((GesVar)i).Group);
-                    objectListView1.ShowGroups = objectList.Count() > 1;
+                    objectListView1.ShowGroups = infoList.GroupBy(i => ((GesVar)i).Group).Count() > 1;
                     this.objectListView1.BuildList(false);
                 }
 
