@@ -156,7 +156,7 @@ namespace WMonNet
 
         readonly OxyColor[] colors;
 
-        private void AddAxis(PlotModel model, string axis)
+        private void AddAxis(PlotModel model, string measureUnit)
         {
             // Vertical axes alternate left and right and stack outward in tiers. For example, the
             // third unit (count 2) goes on the left at tier 1. Only the first axis draws
@@ -167,9 +167,9 @@ namespace WMonNet
                 AxislineStyle = LineStyle.Solid,
                 Position = (axisCount % 2 == 0 ? AxisPosition.Left : AxisPosition.Right),
                 MajorGridlineStyle = (axisCount < 1 ? LineStyle.Dot : LineStyle.None),
-                Key = axis,
+                Key = measureUnit,
                 Minimum = 0,
-                Unit = axis,
+                Unit = measureUnit,
                 PositionTier = axisCount / 2,
 
                 TicklineColor = colors[axisCount % colors.Length],
