@@ -79,7 +79,7 @@ namespace WMonNet
                 OxyColor titleAxisColor = axis.TitleColor;
                 axis.TextColor = blue;
                 axis.TitleColor = blue;
-                axis.TitleFontWeight = 700;
+                axis.TitleFontWeight = FontWeights.Bold;
                 plot1.InvalidatePlot();
                 int value1 = (int)interval.TotalSeconds;
                 // The duration is limited to 1 to 3600 seconds. Below 10 seconds, labels show
@@ -98,7 +98,7 @@ namespace WMonNet
                 }
                 axis.TextColor = axisColor;
                 axis.TitleColor = titleAxisColor;
-                axis.TitleFontWeight = 400;
+                axis.TitleFontWeight = FontWeights.Normal;
                 plot1.InvalidatePlot();
             };
             model.Axes.Add(axis);
@@ -156,7 +156,7 @@ namespace WMonNet
 
         readonly OxyColor[] colors;
 
-        private void AddAxis(PlotModel model, string axis)
+        private void AddAxis(PlotModel model, string measureUnit)
         {
             // Vertical axes alternate left and right and stack outward in tiers. For example, the
             // third unit (count 2) goes on the left at tier 1. Only the first axis draws
@@ -167,10 +167,10 @@ namespace WMonNet
                 AxislineStyle = LineStyle.Solid,
                 Position = (axisCount % 2 == 0 ? AxisPosition.Left : AxisPosition.Right),
                 MajorGridlineStyle = (axisCount < 1 ? LineStyle.Dot : LineStyle.None),
-                Key = axis,
+                Key = measureUnit,
                 Minimum = 0,
-                Unit = axis,
-                PositionTier = (int)(axisCount / 2),
+                Unit = measureUnit,
+                PositionTier = axisCount / 2,
 
                 TicklineColor = colors[axisCount % colors.Length],
                 TitleColor = colors[axisCount % colors.Length],
@@ -187,7 +187,7 @@ namespace WMonNet
                 OxyColor titleAxisColor = axisVertical.TitleColor;
                 axisVertical.TextColor = blue;
                 axisVertical.TitleColor = blue;
-                axisVertical.TitleFontWeight = 700;
+                axisVertical.TitleFontWeight = FontWeights.Bold;
                 plot1.InvalidatePlot();
                 using (var inputBox = new FormRange())
                 {
@@ -203,7 +203,7 @@ namespace WMonNet
                 }
                 axisVertical.TextColor = axisColor;
                 axisVertical.TitleColor = titleAxisColor;
-                axisVertical.TitleFontWeight = 400;
+                axisVertical.TitleFontWeight = FontWeights.Normal;
                 plot1.InvalidatePlot();
             };
             model.Axes.Add(axisVertical);
