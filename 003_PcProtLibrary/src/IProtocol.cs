@@ -26,7 +26,7 @@ namespace PcProtLibrary
 		bool Read(int deviceId, IEnumerable<GesIO> dio);
 		bool Read(int deviceId, IEnumerable<GesVar> vars);
 		bool Read(int deviceId, GesVar var);
-		bool Read(int deviceId, IList<GesTrace> vars);
+		bool Read(int deviceId, IList<GesTrace> trace);
 		/// <summary>
 		/// maxLength defaults to -1.
 		/// </summary>
@@ -41,8 +41,8 @@ namespace PcProtLibrary
 		void InsertIntoRefreshList(GesVar var);
 		void RemoveFromRefreshList(IEnumerable<GesVar> vars);
 		void RemoveFromRefreshList(GesVar var);
-		void InsertIntoRefreshList(IEnumerable<GesIO> vars);
-		void RemoveFromRefreshList(IEnumerable<GesIO> vars);
+		void InsertIntoRefreshList(IEnumerable<GesIO> dio);
+		void RemoveFromRefreshList(IEnumerable<GesIO> dio);
 		bool RefreshAll(int deviceId);
 
 		bool Opened { get; }
