@@ -157,7 +157,7 @@ namespace PcProtLibrary
             else
                 bufferSlaveSize = this.SizeBuff;	// Uniformo le dimensioni
 
-            if (ProtcolVersion >= 2)	// Siil protocollo viene gestito  dalla versione 2
+            if (ProtcolVersion >= VersProtGesRetry)	// Siil protocollo viene gestito  dalla versione 2
                 maxHeaderEsc -= 2;
 
             return bufferSlaveSize - maxHeaderEsc;
