@@ -131,9 +131,8 @@ namespace PcProtLibrary
             // Characters outside ASCII come out as '?'. No check is made that the name fits in
             // msgDataTx.
             _fileName = System.Text.Encoding.ASCII.GetBytes(fileName);
-            int _len = _fileName.Length;
 
-            for (Int32 i = 0; i < _len; i++)
+            for (Int32 i = 0; i < _fileName.Length; i++)
             {
                 msgDataTx[pmsg++] = _fileName[i];
             }
@@ -215,9 +214,8 @@ namespace PcProtLibrary
                 lenBlk = MaxReadBlkSize();
 
             byte Cmd = CGES_APP + (byte)GS_APP_FILE.GES_FILE;
-            int pmsg = 4;
 
-            msgDataTx[0] = (byte)pmsg;
+            msgDataTx[0] = 4;
             msgDataTx[1] = Cmd;
             msgDataTx[2] = (byte)GS_APP_FREAD.GES_FILE_READ_READ;
             msgDataTx[3] = (byte)(lenBlk >> 8);
@@ -278,9 +276,8 @@ namespace PcProtLibrary
         public bool SendCmdFileClose(byte dstAdd)
         {
             byte Cmd = CGES_APP + (byte)GS_APP_FILE.GES_FILE;
-            int pmsg = 2;
 
-            msgDataTx[0] = (byte)pmsg;
+            msgDataTx[0] = 2;
             msgDataTx[1] = Cmd;
             msgDataTx[2] = (byte)GS_APP_FCLOSE.GES_FILE_CLOSE_CLOSE;
 

@@ -446,8 +446,7 @@ namespace PcProtLibrary
 				if (gesCom.frameRxOk && gesCom.nBRx > 6 && msgDataRx[0] == GesCom.ESITO_OK)
 				{
 					int id = (msgDataRx[3] << 8) + msgDataRx[4];
-					TVarDef t = (TVarDef)msgDataRx[5];
-					x.memoVar(t, gesCom.nBRx - 6, msgDataRx.Skip(6).ToArray());
+					x.memoVar((TVarDef)msgDataRx[5], gesCom.nBRx - 6, msgDataRx.Skip(6).ToArray());
 					ret = true;
 				}
 				// inError is set only when the frame went out and came back but was rejected. A
