@@ -178,12 +178,12 @@ namespace PcProtLibrary
         {
             // Records whether any parameter was written, so one flash save is issued after the
             // whole list instead of one per variable.
-            bool isPRE = false;
+            bool hasParameter = false;
             bool ret = true;
             foreach (var var in vList)
             {
                 if (var.IsParameter)
-                    isPRE = true;
+                    hasParameter = true;
                 // The lock is taken per variable, so other callers can interleave between writes
                 // of the same list.
                 lock (Mux)
@@ -192,7 +192,7 @@ namespace PcProtLibrary
             }
             // Runs outside the lock and whatever the individual writes returned; the result is
             // false when any write failed.
-            if (isPRE && enAutoSavePar)
+            if (hasParameter && enAutoSavePar)
                 xCom.SavePermanetVar(destAdd);
             return ret;
         }
