@@ -69,10 +69,10 @@ namespace PcProtLibrary
         /// <summary>
         /// Searches by bitCmd, not idCommand.
         /// </summary>
-        public GesCommand search(int idCmd)
+        public GesCommand search(int bitCmd)
         {
             for (int i = 0; i < Count; i++)
-                if (this[i].bitCmd == idCmd)
+                if (this[i].bitCmd == bitCmd)
                     return this[i];
             return null;
         }
