@@ -376,19 +376,19 @@ namespace PcProtLibrary
                     {
                         var bitFieldDesc = xmlNode["bitField"].InnerText;
                         int iPos = 0;
-                        int idx = 1;
-                        // Looks for elements bit0 to bit31; idx is the bit mask, so bit3 is stored
+                        int mask = 1;
+                        // Looks for elements bit0 to bit31; each is stored with its bit mask, so bit3 is stored
                         // with mask 8.
                         do
                         {
-                            var leg = "bit" + string.Format("{0}", iPos);
+                            var bitElement = "bit" + string.Format("{0}", iPos);
                             try
                             {
-                                if (xmlNode[leg] != null)
-                                    var.InsertBitField(idx, xmlNode[leg].InnerText);
+                                if (xmlNode[bitElement] != null)
+                                    var.InsertBitField(mask, xmlNode[bitElement].InnerText);
                             }
                             catch { }
-                            idx <<= 1;
+                            mask <<= 1;
                         } while ((++iPos) < 32);
                     }
                 }
