@@ -103,11 +103,11 @@ namespace PcProtLibrary
 
         private void updateIODescriptionFromDictionary(IList<GesIO> vList, IList<GesIO> dict)
         {
-            foreach (var v in dict)
-                foreach (var i in vList)
-                    if (i.id == v.id && i.isDigital == v.isDigital && i.isOut == v.isOut)
+            foreach (var dictIo in dict)
+                foreach (var io in vList)
+                    if (io.id == dictIo.id && io.isDigital == dictIo.isDigital && io.isOut == dictIo.isOut)
                     {
-                        i.descriptor = v.descriptor;
+                        io.descriptor = dictIo.descriptor;
                         break;
                     }
         }
