@@ -43,10 +43,10 @@ namespace PcProtLibrary
         {
             var list = new List<string>();
 
-            var enumValues = Enum.GetNames(enumType);
-            foreach (var value in enumValues)
+            var enumNames = Enum.GetNames(enumType);
+            foreach (var name in enumNames)
             {
-                var memInfo = enumType.GetField(value);
+                var memInfo = enumType.GetField(name);
                 var atrs = memInfo.GetCustomAttributes(typeof(DescriptionAttribute), false);
                 if (atrs != null && atrs.Length > 0)
                 {
@@ -54,7 +54,7 @@ namespace PcProtLibrary
                 }
                 else
                 {
-                    list.Add(value);
+                    list.Add(name);
                 }
             }
             return list.ToArray();
