@@ -451,13 +451,13 @@ namespace PcProtLibrary
 					case (TVarDef.TYPE_STR_ASCII):
 						{
 							byte[] ValueBytes = System.Text.Encoding.ASCII.GetBytes(this._strValue);
-							int ServiceLen = ValueBytes.Length;
+							int copyLen = ValueBytes.Length;
 							// Clears everything from offset to the end of buff, not only the
 							// string's length, then truncates the string to fit.
 							Array.Clear(buff, offset, buff.Length - offset);
-							if (ServiceLen > buff.Length - offset)
-								ServiceLen = buff.Length - offset;
-							System.Buffer.BlockCopy(ValueBytes, 0, buff, offset, ServiceLen);
+							if (copyLen > buff.Length - offset)
+								copyLen = buff.Length - offset;
+							System.Buffer.BlockCopy(ValueBytes, 0, buff, offset, copyLen);
 							break;
 						}
 					default:
