@@ -292,20 +292,20 @@ namespace ALDATEC
                 GesVar varD_Voltage = Find(IDVars.D_Voltage);
                 GesVar varQ_Voltage = Find(IDVars.Q_Voltage);
 
-                double pd = 0;
-                double pq = 0;
+                double qAxisPower = 0;
+                double dAxisPower = 0;
 
                 if (varQ_Current != null && varQ_Voltage != null && varQ_Current.Visible && varQ_Voltage.Visible)
                 {
                     // The product of the q-axis current and voltage, scaled by 3/2. Example: 10 A
                     // and 20 V give 10 * 20 * 3 / 2 = 300.0 W.
-                    pd = varQ_Current.PrintableValue * varQ_Voltage.PrintableValue * 3 / 2; P.Text = string.Format("{0:N1} W", pd);
+                    qAxisPower = varQ_Current.PrintableValue * varQ_Voltage.PrintableValue * 3 / 2; P.Text = string.Format("{0:N1} W", qAxisPower);
                 }
                 P.Visible = labelP.Visible = (varQ_Current != null && varQ_Voltage != null && varQ_Current.Visible && varQ_Voltage.Visible);
 
                 if (varD_Current != null && varD_Voltage != null && varD_Current.Visible && varD_Voltage.Visible)
                 {
-                    pq = varD_Current.PrintableValue * varD_Voltage.PrintableValue * 3 / 2; Q.Text = string.Format("{0:N1} W", pq);
+                    dAxisPower = varD_Current.PrintableValue * varD_Voltage.PrintableValue * 3 / 2; Q.Text = string.Format("{0:N1} W", dAxisPower);
                 }
                 Q.Visible = labelQ.Visible = (varD_Current != null && varD_Voltage != null && varD_Current.Visible && varD_Voltage.Visible);
 
@@ -316,8 +316,7 @@ namespace ALDATEC
                 {
                     // Magnitude of the two parts: 300 W and 400 W give sqrt(300² + 400²) = 500.0
                     // W.
-                    double p = Math.Sqrt(pd * pd + pq * pq);
-                    Power.Text = string.Format("{0:N1} W", p);
+                    Power.Text = string.Format("{0:N1} W", Math.Sqrt(qAxisPower * qAxisPower + dAxisPower * dAxisPower));
                     Power.Visible = labelPower.Visible = true;
                 }
                 else
