@@ -83,11 +83,11 @@ namespace Updater
                 // port times out after the ReadTimeout set in Open.
                 for (count = 0; count < len; )
                 {
-                    int tmp = fd.Read(rx, count, len - count);
-                    if (tmp <= 0)
+                    int read = fd.Read(rx, count, len - count);
+                    if (read <= 0)
                         return Mod8.MOD8_ERROR.CC_NO_RESPONSE;
 
-                    count += tmp;
+                    count += read;
                 }
             }
             catch (TimeoutException)
