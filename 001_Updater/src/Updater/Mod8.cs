@@ -451,10 +451,10 @@ namespace Updater
             if (stream.CanSeek)
                 stream.Position = 0;
 
-            using (var fs = new StreamReader(stream))
+            using (var reader = new StreamReader(stream))
             {
                 if (pBar != null)
-                    pBar((int)fs.BaseStream.Position, (int)fs.BaseStream.Length);
+                    pBar((int)reader.BaseStream.Position, (int)reader.BaseStream.Length);
 
                 // npause is 1 here and is never increased, so the extra-reply loop below never
                 // runs.
@@ -467,11 +467,11 @@ namespace Updater
 
                 try
                 {
-                    while (!fs.EndOfStream)
+                    while (!reader.EndOfStream)
                     {
                         // Leading and trailing whitespace is dropped and blank lines are skipped,
                         // so they count toward neither the frames nor the size.
-                        string line = fs.ReadLine();
+                        string line = reader.ReadLine();
                         string text = line.Trim();
                         // The reader buffers ahead, so its base stream position is not how far the
                         // lines have been sent: count the characters read plus a line end instead.
@@ -497,12 +497,12 @@ namespace Updater
                         }
 
                         if (pBar != null)
-                            pBar((int)Math.Min(pos, fs.BaseStream.Length), (int)fs.BaseStream.Length);
+                            pBar((int)Math.Min(pos, reader.BaseStream.Length), (int)reader.BaseStream.Length);
 
                     }
 
                     if (pBar != null)
-                        pBar((int)fs.BaseStream.Position, (int)fs.BaseStream.Length);
+                        pBar((int)reader.BaseStream.Position, (int)reader.BaseStream.Length);
                 }
                 finally
                 {
