@@ -603,14 +603,14 @@ namespace WMonNet
                     {
                         // A null stream means the read failed or was cancelled, so nothing is
                         // shown.
-                        var str = bar.ReadFile(this, Board, file);
+                        var stream = bar.ReadFile(this, Board, file);
 
-                        if (str == null)
+                        if (stream == null)
                             return;
 
                         if (file.Type == "Record")
                         {
-                            using (var reader = new BinaryReader(str))
+                            using (var reader = new BinaryReader(stream))
                             {
                                 string headerLine = string.Empty;
 
@@ -662,7 +662,7 @@ namespace WMonNet
                                 foreach (var plugin in DscBoard.Plugins)
                                     if (plugin.FileFormatter != null)
                                     {
-                                        var sb = plugin.FileFormatter.FormatFile(str);
+                                        var sb = plugin.FileFormatter.FormatFile(stream);
                                         if (sb != null)
                                             formLog.AddLine(sb.ToString());
                                     }
@@ -671,7 +671,7 @@ namespace WMonNet
                         }
                         else 
                         {
-                            using (TextReader tr = new StreamReader(str))
+                            using (TextReader tr = new StreamReader(stream))
                                 formLog.AddLine(tr.ReadToEnd().Trim().Trim('\0'));
                             return;
                         }
