@@ -766,7 +766,7 @@ namespace WMonNet
         /// Opens the Modbus link with up to 3 tries 100 ms apart. Polling is paused here; Resume is
         /// only called after a successful open.
         /// </summary>
-        void Connect(String serialPort, int baudRate, Parity parity, int unitID, bool isTcpIp)
+        void Connect(String comStr, int baudRate, Parity parity, int unitID, bool isTcpIp)
         {
             int cnt = 3;
             Pause();
@@ -784,14 +784,14 @@ namespace WMonNet
                     protocol.ConnectionChanged += UpdateConnection;
                 }
 
-                if (protocol.Connect(serialPort, baudRate, parity, isTcpIp))
+                if (protocol.Connect(comStr, baudRate, parity, isTcpIp))
                 {
                     // Settings are saved only after a successful open, so a failed attempt does
                     // not overwrite the last good port.
                     Board.Protocol = protocol;
 
                     Properties.Settings.Default.DeviceId = unitID;
-                    Properties.Settings.Default.ComPortName = serialPort;
+                    Properties.Settings.Default.ComPortName = comStr;
                     Properties.Settings.Default.BaudRate = baudRate;
                     Properties.Settings.Default.Parity = parity;
                     Properties.Settings.Default.Save();
