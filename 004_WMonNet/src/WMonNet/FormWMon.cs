@@ -876,9 +876,9 @@ namespace WMonNet
             try
             {
                 doc.Load(scriptFileName);
-                XmlNodeList menuElements = doc.SelectNodes("/scriptCmd/Commands/cmdItem");
+                XmlNodeList cmdItems = doc.SelectNodes("/scriptCmd/Commands/cmdItem");
 
-                foreach (XmlNode n in menuElements)
+                foreach (XmlNode n in cmdItems)
                 {
                     try
                     {
