@@ -1076,7 +1076,7 @@ namespace WMonNet
         /// and copied, with name, description and ParVal1..ParValN defaults overriding the template
         /// where present.
         /// </summary>
-        void buildCommandListMenuXml(String dictFileName, DscCommandList gcList, out DscCommandList cmdList, String menuTxt, String search)
+        void buildCommandListMenuXml(String configFileName, DscCommandList gcList, out DscCommandList cmdList, String menuTxt, String search)
         {
             bool find = false;
 
@@ -1084,7 +1084,7 @@ namespace WMonNet
             XmlDocument doc = new XmlDocument();
             try
             {
-                doc.Load(dictFileName);
+                doc.Load(configFileName);
                 IEnumerator etr = doc.SelectNodes(search).GetEnumerator();
                 while (etr.MoveNext() && (find == false))
                 {
