@@ -301,18 +301,18 @@ namespace WMonNet
                 Pause();
                 //load board, dictionary
 
-                Board board1 = new Board();
+                Board newBoard = new Board();
                 // The new Board keeps the current protocol so an open connection carries over to
                 // the new profile.
-                board1.Protocol = Board.Protocol;
-                board1.DeviceId = (int)this.toolStripUnit.Value;
+                newBoard.Protocol = Board.Protocol;
+                newBoard.DeviceId = (int)this.toolStripUnit.Value;
                 dictionary = new List<GesVar>();
                 // Only dictionary entries allowed at boardLevel are loaded.
-                board1.LoadXmlDataDict(board.dictionary, dictionary, boardLevel);
+                newBoard.LoadXmlDataDict(board.dictionary, dictionary, boardLevel);
 
-                buildMenuReadFile(board1.FileList);
+                buildMenuReadFile(newBoard.FileList);
 
-                board1.fillFromDictionary(dictionary, true, true);
+                newBoard.fillFromDictionary(dictionary, true, true);
 
                 // The board config file is optional; without it the protocol keeps its current
                 // parameter write delay.
@@ -321,11 +321,11 @@ namespace WMonNet
                     TDP tdp = new TDP();
                     tdp.Load(board.config);
 
-                    if (board1.Protocol != null)
-                        board1.Protocol.WriteParamMsDelay = tdp.Cnf.MsDelayWrParameter;
+                    if (newBoard.Protocol != null)
+                        newBoard.Protocol.WriteParamMsDelay = tdp.Cnf.MsDelayWrParameter;
                 }
 
-                bw = new BoardWrapper(board1);
+                bw = new BoardWrapper(newBoard);
 
             }
             finally
