@@ -301,18 +301,18 @@ namespace WMonNet
                 Pause();
                 //load board, dictionary
 
-                Board board1 = new Board();
+                Board newBoard = new Board();
                 // The new Board keeps the current protocol so an open connection carries over to
                 // the new profile.
-                board1.Protocol = Board.Protocol;
-                board1.DeviceId = (int)this.toolStripUnit.Value;
+                newBoard.Protocol = Board.Protocol;
+                newBoard.DeviceId = (int)this.toolStripUnit.Value;
                 dictionary = new List<GesVar>();
                 // Only dictionary entries allowed at boardLevel are loaded.
-                board1.LoadXmlDataDict(board.dictionary, dictionary, boardLevel);
+                newBoard.LoadXmlDataDict(board.dictionary, dictionary, boardLevel);
 
-                buildMenuReadFile(board1.FileList);
+                buildMenuReadFile(newBoard.FileList);
 
-                board1.fillFromDictionary(dictionary, true, true);
+                newBoard.fillFromDictionary(dictionary, true, true);
 
                 // The board config file is optional; without it the protocol keeps its current
                 // parameter write delay.
@@ -321,11 +321,11 @@ namespace WMonNet
                     TDP tdp = new TDP();
                     tdp.Load(board.config);
 
-                    if (board1.Protocol != null)
-                        board1.Protocol.WriteParamMsDelay = tdp.Cnf.MsDelayWrParameter;
+                    if (newBoard.Protocol != null)
+                        newBoard.Protocol.WriteParamMsDelay = tdp.Cnf.MsDelayWrParameter;
                 }
 
-                bw = new BoardWrapper(board1);
+                bw = new BoardWrapper(newBoard);
 
             }
             finally
@@ -603,14 +603,14 @@ namespace WMonNet
                     {
                         // A null stream means the read failed or was cancelled, so nothing is
                         // shown.
-                        var str = bar.ReadFile(this, Board, file);
+                        var stream = bar.ReadFile(this, Board, file);
 
-                        if (str == null)
+                        if (stream == null)
                             return;
 
                         if (file.Type == "Record")
                         {
-                            using (var reader = new BinaryReader(str))
+                            using (var reader = new BinaryReader(stream))
                             {
                                 string headerLine = string.Empty;
 
@@ -662,7 +662,7 @@ namespace WMonNet
                                 foreach (var plugin in DscBoard.Plugins)
                                     if (plugin.FileFormatter != null)
                                     {
-                                        var sb = plugin.FileFormatter.FormatFile(str);
+                                        var sb = plugin.FileFormatter.FormatFile(stream);
                                         if (sb != null)
                                             formLog.AddLine(sb.ToString());
                                     }
@@ -671,7 +671,7 @@ namespace WMonNet
                         }
                         else 
                         {
-                            using (TextReader tr = new StreamReader(str))
+                            using (TextReader tr = new StreamReader(stream))
                                 formLog.AddLine(tr.ReadToEnd().Trim().Trim('\0'));
                             return;
                         }
@@ -766,7 +766,7 @@ namespace WMonNet
         /// Opens the Modbus link with up to 3 tries 100 ms apart. Polling is paused here; Resume is
         /// only called after a successful open.
         /// </summary>
-        void Connect(String serialPort, int baudRate, Parity parity, int unitID, bool isTcpIp)
+        void Connect(String comStr, int baudRate, Parity parity, int unitID, bool isTcpIp)
         {
             int cnt = 3;
             Pause();
@@ -784,14 +784,14 @@ namespace WMonNet
                     protocol.ConnectionChanged += UpdateConnection;
                 }
 
-                if (protocol.Connect(serialPort, baudRate, parity, isTcpIp))
+                if (protocol.Connect(comStr, baudRate, parity, isTcpIp))
                 {
                     // Settings are saved only after a successful open, so a failed attempt does
                     // not overwrite the last good port.
                     Board.Protocol = protocol;
 
                     Properties.Settings.Default.DeviceId = unitID;
-                    Properties.Settings.Default.ComPortName = serialPort;
+                    Properties.Settings.Default.ComPortName = comStr;
                     Properties.Settings.Default.BaudRate = baudRate;
                     Properties.Settings.Default.Parity = parity;
                     Properties.Settings.Default.Save();
@@ -876,9 +876,9 @@ namespace WMonNet
             try
             {
                 doc.Load(scriptFileName);
-                XmlNodeList menuElements = doc.SelectNodes("/scriptCmd/Commands/cmdItem");
+                XmlNodeList cmdItems = doc.SelectNodes("/scriptCmd/Commands/cmdItem");
 
-                foreach (XmlNode n in menuElements)
+                foreach (XmlNode n in cmdItems)
                 {
                     try
                     {
@@ -1076,7 +1076,7 @@ namespace WMonNet
         /// and copied, with name, description and ParVal1..ParValN defaults overriding the template
         /// where present.
         /// </summary>
-        void buildCommandListMenuXml(String dictFileName, DscCommandList gcList, out DscCommandList cmdList, String menuTxt, String search)
+        void buildCommandListMenuXml(String configFileName, DscCommandList gcList, out DscCommandList cmdList, String menuTxt, String search)
         {
             bool find = false;
 
@@ -1084,7 +1084,7 @@ namespace WMonNet
             XmlDocument doc = new XmlDocument();
             try
             {
-                doc.Load(dictFileName);
+                doc.Load(configFileName);
                 IEnumerator etr = doc.SelectNodes(search).GetEnumerator();
                 while (etr.MoveNext() && (find == false))
                 {
