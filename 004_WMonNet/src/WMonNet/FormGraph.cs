@@ -81,17 +81,17 @@ namespace WMonNet
                 axis.TitleColor = blue;
                 axis.TitleFontWeight = FontWeights.Bold;
                 plot1.InvalidatePlot();
-                int value1 = (int)interval.TotalSeconds;
+                int seconds = (int)interval.TotalSeconds;
                 // The duration is limited to 1 to 3600 seconds. Below 10 seconds, labels show
                 // milliseconds so that ticks stay distinct.
-                if (InputBox.ShowDialog(this,"Time axis","Seconds of duration",value1,1,3600,out value1) == DialogResult.OK)
+                if (InputBox.ShowDialog(this,"Time axis","Seconds of duration",seconds,1,3600,out seconds) == DialogResult.OK)
                 {
-                    this.interval = new TimeSpan(0, 0, value1);
+                    this.interval = new TimeSpan(0, 0, seconds);
                     maxValue = DateTime.Now;
-                    minValue = maxValue.AddSeconds(-value1);
+                    minValue = maxValue.AddSeconds(-seconds);
                     axis.Minimum = DateTimeAxis.ToDouble(minValue);
                     axis.Maximum = DateTimeAxis.ToDouble(maxValue);
-                    if (value1 < 10)
+                    if (seconds < 10)
                         axis.StringFormat = "HH:mm:ss.fff";
                     else
                         axis.StringFormat = "HH:mm:ss";
