@@ -354,10 +354,8 @@ namespace WMonNet
 
             // The axis window moves to end at the current time on every sample. Because of this, a
             // manual zoom on the time axis lasts only until the next data point.
-            var dMin2 = DateTime.Now.AddSeconds(-interval.TotalSeconds);
-            var dMax2 = DateTime.Now;
-            axis.Minimum = DateTimeAxis.ToDouble(dMin2);
-            axis.Maximum = DateTimeAxis.ToDouble(dMax2);
+            axis.Minimum = DateTimeAxis.ToDouble(DateTime.Now.AddSeconds(-interval.TotalSeconds));
+            axis.Maximum = DateTimeAxis.ToDouble(DateTime.Now);
             plot1.InvalidatePlot();
         }
 
