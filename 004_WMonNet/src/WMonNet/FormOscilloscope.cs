@@ -237,13 +237,13 @@ namespace WMonNet
       // list itself, which also trims the caller's data.
       for (int x = records.Count - 1; x >= 0; x--)
       {
-        int nz = 0;
+        int zeros = 0;
         for (int y = 0; y < records[x].Count; y++)
         {
           if (records[x][y] == 0)
-            nz++;
+            zeros++;
         }
-        if (nz != records[x].Count)
+        if (zeros != records[x].Count)
           break;
           empty++;
       }
