@@ -441,16 +441,13 @@ namespace WMonNet
         {
           case 8:
             // 8-bit values are read unsigned, while 16- and 32-bit values are read signed.
-            int vb = reader.ReadByte();
-            record.Add(vb);
+            record.Add(reader.ReadByte());
             break;
           case 16:
-            int vi = reader.ReadInt16();
-            record.Add(vi);
+            record.Add(reader.ReadInt16());
             break;
           case 32:
-            int vd = reader.ReadInt32();
-            record.Add(vd);
+            record.Add(reader.ReadInt32());
             break;
           default:
             return null;
