@@ -72,7 +72,7 @@ namespace WMonNet
             this.Controls.Add(this.objectListView1);
             this.HideOnClose = true;
             this.Name = "FormAnalog";
-            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.FormDIO_FormClosing);
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.FormAnalog_FormClosing);
             ((System.ComponentModel.ISupportInitialize)(this.objectListView1)).EndInit();
             this.ResumeLayout(false);
         }

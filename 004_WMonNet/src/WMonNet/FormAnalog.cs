@@ -89,7 +89,7 @@ namespace WMonNet
         /// The form hides rather than disposes, so the next board initialization can register it
         /// again.
         /// </summary>
-        private void FormDIO_FormClosing(object sender, FormClosingEventArgs e)
+        private void FormAnalog_FormClosing(object sender, FormClosingEventArgs e)
         {
             board.Protocol.RemoveFromRefreshList(ioList);
             if (isOut) board.Protocol.SetDeviceInMonitor(board.DeviceId, false);
