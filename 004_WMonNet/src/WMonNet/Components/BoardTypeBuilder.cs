@@ -8,7 +8,7 @@ namespace WMonNet.Components
     /// </summary>
     class BoardTypeBuilder
     {
-        static object GetType(Board board)
+        static object CreateBoardObject(Board board)
         {
             IList<MyTypeBuilder.Field> fields = new List<MyTypeBuilder.Field>();
 
