@@ -117,8 +117,7 @@ namespace WMonNet.Controller
                 try
                 {
                     // A native or non-.NET library throws here and is skipped.
-                    var f = AssemblyName.GetAssemblyName(file);
-                    Assembly a = Assembly.Load(f);
+                    Assembly a = Assembly.Load(AssemblyName.GetAssemblyName(file));
                     if (a != null)
                     {
                         Plugin plugin = new Plugin();
