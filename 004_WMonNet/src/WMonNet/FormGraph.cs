@@ -81,17 +81,17 @@ namespace WMonNet
                 axis.TitleColor = blue;
                 axis.TitleFontWeight = FontWeights.Bold;
                 plot1.InvalidatePlot();
-                int value1 = (int)interval.TotalSeconds;
+                int seconds = (int)interval.TotalSeconds;
                 // The duration is limited to 1 to 3600 seconds. Below 10 seconds, labels show
                 // milliseconds so that ticks stay distinct.
-                if (InputBox.ShowDialog(this,"Time axis","Seconds of duration",value1,1,3600,out value1) == DialogResult.OK)
+                if (InputBox.ShowDialog(this,"Time axis","Seconds of duration",seconds,1,3600,out seconds) == DialogResult.OK)
                 {
-                    this.interval = new TimeSpan(0, 0, value1);
+                    this.interval = new TimeSpan(0, 0, seconds);
                     maxValue = DateTime.Now;
-                    minValue = maxValue.AddSeconds(-value1);
+                    minValue = maxValue.AddSeconds(-seconds);
                     axis.Minimum = DateTimeAxis.ToDouble(minValue);
                     axis.Maximum = DateTimeAxis.ToDouble(maxValue);
-                    if (value1 < 10)
+                    if (seconds < 10)
                         axis.StringFormat = "HH:mm:ss.fff";
                     else
                         axis.StringFormat = "HH:mm:ss";
@@ -354,10 +354,8 @@ namespace WMonNet
 
             // The axis window moves to end at the current time on every sample. Because of this, a
             // manual zoom on the time axis lasts only until the next data point.
-            var dMin2 = DateTime.Now.AddSeconds(-interval.TotalSeconds);
-            var dMax2 = DateTime.Now;
-            axis.Minimum = DateTimeAxis.ToDouble(dMin2);
-            axis.Maximum = DateTimeAxis.ToDouble(dMax2);
+            axis.Minimum = DateTimeAxis.ToDouble(DateTime.Now.AddSeconds(-interval.TotalSeconds));
+            axis.Maximum = DateTimeAxis.ToDouble(DateTime.Now);
             plot1.InvalidatePlot();
         }
 
