@@ -177,6 +177,8 @@ namespace WMonNet.Tests
             Assert.True(Wait(() => ((ToolStripMenuItem)Field(form, "iOToolStripMenuItem")).Available));
             Assert.True(Wait(() => (recorder = Field(form, "recorder")) != null && Field(recorder, "writer") != null));
             var file = (FileStream)((StreamWriter)Field(recorder, "writer")).BaseStream;
+            // The header comes before the first polled row; wait for a row before disconnecting.
+            Assert.True(Wait(() => { using (var reader = new StreamReader(new FileStream(file.Name, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))) return reader.ReadToEnd().Count(c => c == '\n') >= 2; }));
 
             Call(form, "toolStripButtonConnect_Click", null, EventArgs.Empty);
 
